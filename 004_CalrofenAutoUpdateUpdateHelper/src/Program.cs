@@ -210,54 +210,7 @@ namespace Calrofen.AutoUpdate.UpdateHelper
             return 0;
           }
 
-          using var updateService = new ServiceController(branding.AutoUpdateServiceName);
-
-          Log.Info("Validating Update service start type...");
-          // Only Disabled stops the run. Any other start type other than Manual is logged and the
-          // update continues.
-          if(updateService.StartType != ServiceStartMode.Manual)
-          {
-            Log.Warn("Update service start type is not valid! Should be [Manual] but is set to ["+updateService.StartType.ToString()+"]");
-            if(updateService.StartType == ServiceStartMode.Disabled)
-            {
-              Log.Error("The update service "+branding.AutoUpdateServiceName+" has start type set to [disabled], update service will not be able to start! Go to Services and set the start type to [Manual]. Stopping auto update process..");
-              return 0;
-            }
-          }
-
-          // The update is launched only from Stopped. Pending or Running states mean another run
-          // is in progress, so this run ends without reporting to the agent.
-          switch (updateService.Status)
-          {
-            case ServiceControllerStatus.Stopped:
-              var serviceExitCode = RunSoftwareUpdate(updateService, targetFilePath);
-              
-              // The exit code is reported whatever it is, including -1 or an HRESULT.
-              await ReportExitCodeToAgent(configuration, serviceExitCode, cts.Token);
-
-              // On failure the installer stays in the cache, so the next run can reuse it if its
-              // hash still matches.
-              if (serviceExitCode == 0)
-              {
-                // update run fine. We can delete the last downloaded agent update from cache.
-                Log.Info("Deleting the installer file from cache.");
-                FileEx.DeleteSafe(targetFilePath);
-              }
-              break;
-
-            case ServiceControllerStatus.StartPending:
-            case ServiceControllerStatus.StopPending:
-            case ServiceControllerStatus.Running:
-              Log.Warn($"Update service is running another update. Try again later. Service status = {updateService.Status}");
-              break;
-
-            case ServiceControllerStatus.ContinuePending:
-            case ServiceControllerStatus.PausePending:
-            case ServiceControllerStatus.Paused:
-            default:
-              Log.Error($"Update service is not in a valid state. We cannot run update at this time. Service status = {updateService.Status}");
-              break;
-          }
+          await RunUpdateWithService(branding, configuration, targetFilePath, cts.Token);
         }
         catch (Exception e)
         {
@@ -270,6 +223,63 @@ namespace Calrofen.AutoUpdate.UpdateHelper
       }
       // The update path exits with 0 even after errors; only a missing configuration returns 1.
       return 0;
+    }
+
+    /// <summary>
+    /// Hands the installer to the auto-update Windows service and reports its exit code to the agent. Kept
+    /// apart from RunUpdateAction, so a runtime without ServiceController.StartType (Mono) fails here, inside
+    /// the caller's catch.
+    /// </summary>
+    private static async Task RunUpdateWithService(PelvaLining branding, IDesktopAgentConfiguration configuration, string targetFilePath, CancellationToken token)
+    {
+      using var updateService = new ServiceController(branding.AutoUpdateServiceName);
+
+      Log.Info("Validating Update service start type...");
+      // Only Disabled stops the run. Any other start type other than Manual is logged and the
+      // update continues.
+      if(updateService.StartType != ServiceStartMode.Manual)
+      {
+        Log.Warn("Update service start type is not valid! Should be [Manual] but is set to ["+updateService.StartType.ToString()+"]");
+        if(updateService.StartType == ServiceStartMode.Disabled)
+        {
+          Log.Error("The update service "+branding.AutoUpdateServiceName+" has start type set to [disabled], update service will not be able to start! Go to Services and set the start type to [Manual]. Stopping auto update process..");
+          return;
+        }
+      }
+
+      // The update is launched only from Stopped. Pending or Running states mean another run
+      // is in progress, so this run ends without reporting to the agent.
+      switch (updateService.Status)
+      {
+        case ServiceControllerStatus.Stopped:
+          var serviceExitCode = RunSoftwareUpdate(updateService, targetFilePath);
+          
+          // The exit code is reported whatever it is, including -1 or an HRESULT.
+          await ReportExitCodeToAgent(configuration, serviceExitCode, token);
+
+          // On failure the installer stays in the cache, so the next run can reuse it if its
+          // hash still matches.
+          if (serviceExitCode == 0)
+          {
+            // update run fine. We can delete the last downloaded agent update from cache.
+            Log.Info("Deleting the installer file from cache.");
+            FileEx.DeleteSafe(targetFilePath);
+          }
+          break;
+
+        case ServiceControllerStatus.StartPending:
+        case ServiceControllerStatus.StopPending:
+        case ServiceControllerStatus.Running:
+          Log.Warn($"Update service is running another update. Try again later. Service status = {updateService.Status}");
+          break;
+
+        case ServiceControllerStatus.ContinuePending:
+        case ServiceControllerStatus.PausePending:
+        case ServiceControllerStatus.Paused:
+        default:
+          Log.Error($"Update service is not in a valid state. We cannot run update at this time. Service status = {updateService.Status}");
+          break;
+      }
     }
     
     private static async Task<int> RunRegisterTaskAction()
