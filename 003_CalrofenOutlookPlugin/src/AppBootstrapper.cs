@@ -13,6 +13,9 @@ using SystemWrapper.Microsoft.Win32;
 
 namespace Calrofen.OutlookPlugin
 {
+    // Caliburn.Micro's own LogManager, which GlobalUsings.cs points at NLog's for the other files.
+    using LogManager = Caliburn.Micro.LogManager;
+
     /// <summary>
     /// Configure BootstrapperBase from Caliburn.Micro
     /// </summary>

@@ -45,7 +45,6 @@ using Calrofen.OutlookPlugin.Converters;
 using Calrofen.OutlookPlugin.Helpers;
 using Calrofen.OutlookPlugin.Helpers.OutlookApi;
 using Calrofen.OutlookPlugin.Integration;
-using Calrofen.OutlookPlugin.Integration.Handlers;
 using Calrofen.OutlookPlugin.Integration.Interop;
 using Calrofen.OutlookPlugin.ViewModels;
 
@@ -58,7 +57,6 @@ using MessageBox = System.Windows.Forms.MessageBox;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 using UserControl = System.Windows.Controls.UserControl;
-using LogManager = NLog.LogManager;
 
 using Application = NetOffice.OutlookApi.Application;
 using Inspector = NetOffice.OutlookApi.Inspector;

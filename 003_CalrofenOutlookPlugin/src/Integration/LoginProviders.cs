@@ -1,6 +1,5 @@
 using NLog;
 using Calrofen.OutlookPlugin.ClientApi;
-using Calrofen.OutlookPlugin.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +15,7 @@ namespace Calrofen.OutlookPlugin.Integration
     [UsedImplicitly]
     public class LoginProviders
     {
-        private static readonly Logger Log = LogManager.GetCurrentClassLogger();
+        private static readonly Logger Log = NLog.LogManager.GetCurrentClassLogger();
 
         private readonly List<IAutoLoginProvider> providers;
         private readonly IEventAggregator events;

@@ -361,7 +361,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                     LocalizedStrings.BaseView_AttachLink_Title,
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
-                await TryCloseAsync(result: false);
+                await TryCloseAsync(dialogResult: false);
                 return;
             }
             // This is reached only after a successful reload or a cancellation, and it forwards

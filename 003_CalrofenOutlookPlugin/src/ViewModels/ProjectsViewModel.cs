@@ -1,7 +1,6 @@
 using NLog;
 using Calrofen.OutlookPlugin.Annotations;
 using Calrofen.OutlookPlugin.ClientApi;
-using Calrofen.OutlookPlugin.Services;
 using System;
 using System.IO;
 using System.Linq;

@@ -9,6 +9,7 @@ using NLog;
 using Calrofen.OutlookPlugin.ClientApi;
 using Calrofen.OutlookPlugin.Helpers;
 using Calrofen.OutlookPlugin.Integration;
+using Calrofen.OutlookPlugin.Models;
 
 namespace Calrofen.OutlookPlugin.ViewModels;
 

@@ -1,5 +1,6 @@
 using Calrofen.OutlookPlugin.ClientApi;
 using Calrofen.OutlookPlugin.Helpers;
+using Calrofen.OutlookPlugin.Models;
 using System;
 using FileInfo = Calrofen.OutlookPlugin.ClientApi.FileInfo;
 

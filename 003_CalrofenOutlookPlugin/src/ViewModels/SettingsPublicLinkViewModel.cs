@@ -7,7 +7,7 @@ using System.Windows;
 using Caliburn.Micro;
 using NLog;
 using Calrofen.OutlookPlugin.ClientApi;
-using Calrofen.OutlookPlugin.Extensions;
+using Calrofen.OutlookPlugin.Models;
 using Calrofen.OutlookPlugin.Helpers;
 using Calrofen.OutlookPlugin.Integration;
 

@@ -10,5 +10,6 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class AutomaticUploadErrorView : BaseScreen
     {
+        public AutomaticUploadErrorView() => InitializeComponent();
     }
 }

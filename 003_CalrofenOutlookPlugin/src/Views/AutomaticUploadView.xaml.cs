@@ -10,5 +10,6 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class AutomaticUploadView : BaseScreen
     {
+        public AutomaticUploadView() => InitializeComponent();
     }
 }

@@ -7,6 +7,7 @@ using Calrofen.OutlookPlugin.Converters;
 using Calrofen.OutlookPlugin.Integration;
 using Calrofen.OutlookPlugin.Localization;
 using WPFLocalizeExtension.Engine;
+using DateTimeConverter = Calrofen.OutlookPlugin.Converters.DateTimeConverter;
 
 namespace Calrofen.OutlookPlugin.Views
 {

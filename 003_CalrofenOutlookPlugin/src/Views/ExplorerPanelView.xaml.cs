@@ -13,6 +13,6 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class ExplorerPanelView : BaseScreen
     {
-
+        public ExplorerPanelView() => InitializeComponent();
     }
 }

@@ -9,6 +9,6 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class FileInformationView : BaseScreen
     {
-
+        public FileInformationView() => InitializeComponent();
     }
 }

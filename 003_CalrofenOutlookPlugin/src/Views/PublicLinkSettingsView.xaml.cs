@@ -10,6 +10,7 @@ namespace Calrofen.OutlookPlugin.Views
         /// </summary>
         public PublicLinkSettingsView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -13,6 +13,7 @@ namespace Calrofen.OutlookPlugin.Views
         /// </summary>
         public PublicShareOptionView()
         {
+            InitializeComponent();
         }
     }
 }

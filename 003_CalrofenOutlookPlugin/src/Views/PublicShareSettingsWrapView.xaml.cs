@@ -14,5 +14,6 @@ namespace Calrofen.OutlookPlugin.Views
         Justification = "Reviewed")]
     public partial class PublicShareSettingsWrapView : BaseScreen
     {
+        public PublicShareSettingsWrapView() => InitializeComponent();
     }
 }

@@ -14,6 +14,7 @@ namespace Calrofen.OutlookPlugin.Views
         /// </summary>
         public SettingsView()
         {
+            InitializeComponent();
         }
     }
 }
