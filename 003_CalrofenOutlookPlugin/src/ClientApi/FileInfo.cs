@@ -87,8 +87,12 @@ namespace Calrofen.OutlookPlugin.ClientApi
         [JsonProperty("permissions")]
         public string Permissions { get; set; }
 
+        /// <summary>
+        /// The downloaded thumbnail image (an ImageSource); typed as object so the client API's data also loads where
+        /// WPF is absent.
+        /// </summary>
         [JsonIgnore]
-        public System.Windows.Media.ImageSource Thumbnail { get; set; }
+        public object Thumbnail { get; set; }
 
         /// <summary>
         /// Builds a placeholder folder entry shown while loading; it is marked by id 0, folder flag
