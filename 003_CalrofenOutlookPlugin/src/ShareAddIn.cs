@@ -279,7 +279,7 @@ namespace Calrofen.OutlookPlugin
         NetOffice.WordApi.Document documentEditor = null;
 
         // Get word editor for inspectors
-        if (inspector != null)
+        if (isInspector && inspector != null)
         {
           documentEditor = inspector.GetWordEditorSafe();
         }

@@ -32,8 +32,9 @@ namespace OutlookHost
             addIn.btnShowSettings_Action(button);
             Console.WriteLine($"Mail text: {mail.Body}");
 
-            ((IDTExtensibility2)addIn).OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+            // Outlook raises Quit first, then disconnects its add-ins.
             outlook.Quit();
+            ((IDTExtensibility2)addIn).OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
         }
     }
 }

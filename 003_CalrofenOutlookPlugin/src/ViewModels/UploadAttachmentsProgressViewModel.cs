@@ -611,8 +611,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 publicLink =>
                 {
                     // The link is stored on the same FileInfo instance already added to
-                    // UploadedFiles.
+                    // UploadedFiles; its FileLink is the address inserted into the mail.
                     fileInfo.PublicLink = publicLink;
+                    fileInfo.FileLink = publicLink?.FileLink;
                     fileInfo.IsPublicLink = true;
                 });
 
