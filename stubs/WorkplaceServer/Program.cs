@@ -260,11 +260,14 @@ namespace WorkplaceServer
                     }
                     else
                     {
-                        // Attachments go to a folder named after the mail (a new numbered one when createIndexedFolder is true).
+                        // Attachments go to a folder named after the mail: a new numbered one when createIndexedFolder is true
+                        // (the mail's first attachment), else the latest folder of that name or its numbered ones.
                         var root = Nodes.Values.FirstOrDefault(n => n.Parent == 0 && n.Name == AttachmentsProject) ?? Add(0, AttachmentsProject, true, null, user);
                         var folderName = Field("folderName");
                         var indexed = fields.TryGetValue("createIndexedFolder", out var value) && value == "true";
-                        folder = (indexed ? null : Child(root, folderName)) ?? Add(root.Id, Unique(root, folderName, false), true, null, user);
+                        var mailFolder = new Regex("^" + Regex.Escape(folderName) + @"( \(\d+\))?$", RegexOptions.IgnoreCase);
+                        folder = (indexed ? null : Children(root).Where(n => n.Folder && mailFolder.IsMatch(n.Name)).OrderBy(n => n.Id).LastOrDefault())
+                            ?? Add(root.Id, Unique(root, folderName, false), true, null, user);
                     }
 
                     var existing = Child(folder, name);

@@ -133,6 +133,9 @@ namespace Calrofen.OutlookPlugin.Integration
             } while (loginResult.ResultCode == CalrofenClientApi.LoginRedirectErrorCode);
 
             LogCapabilities(loginResult);
+            // The server's notice, or the failure code, of this login for the dialogs that need a session.
+            IoC.Get<SharedData>().LoginNotificationMessage = new LoginNotificationMessage
+                { Url = loginResult.Url, Message = loginResult.NotificationMessage, ErrorCode = loginResult.ResultCode };
 
             Log.Trace("Device login done. ResultCode={0}, RedirectsCount={1}", loginResult.ResultCode, redirectCount);
             return loginResult;
