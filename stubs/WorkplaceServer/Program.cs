@@ -12,6 +12,7 @@
 //   Desktop agent devices: Client Id "rc-100" for anna@example.com with authorization key "agent-key-1", "rc-200" for
 //     eve@example.com with "agent-key-2"; passhash = lowercase hex HMAC-SHA256 of the token keyed with the key (UTF-8)
 //   Projects: 1 "Marketing" > 2 "Campaigns" > 3 "plan.txt"; 4 "Archive" (read-only) > 5 "old.txt".
+// A file's fileLink is its team link, http://127.0.0.1:<port>/file/<id>, or its public link while one is enabled.
 // Start: mono WorkplaceServer.exe <port>   (127.0.0.1 only; runs until standard input closes or Ctrl+C)
 using System;
 using System.Collections.Generic;
@@ -39,6 +40,7 @@ namespace WorkplaceServer
             { ("rc-100", "anna@example.com", "agent-key-1"), ("rc-200", "eve@example.com", "agent-key-2") };
         private static readonly byte[] CrLfCrLf = { 13, 10, 13, 10 };
         private static long nextId = 1, requestId;
+        private static string address;
 
         private class User { public int Id; public string Login, UserName, Password, FullName, Team, TwoFaCode, Home = "/clientapi"; public bool Guest; }
 
@@ -65,7 +67,8 @@ namespace WorkplaceServer
         {
             Seed();
             var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{int.Parse(args[0])}/");
+            address = $"http://127.0.0.1:{int.Parse(args[0])}";
+            listener.Prefixes.Add(address + "/");
             listener.Start();
             Console.WriteLine($"Workplace client API stand-in listening on http://127.0.0.1:{args[0]}/clientapi/");
             new Thread(() =>
@@ -435,7 +438,7 @@ namespace WorkplaceServer
         private static JObject FileJson(Node n) => new JObject
         {
             ["id"] = n.Id, ["name"] = n.Name, ["folder"] = n.Folder, ["time"] = Unix(n.Time), ["online"] = true, ["rcID"] = 0,
-            ["size"] = n.Data?.Length ?? 0, ["filecount"] = Children(n).Count(), ["fileLink"] = n.Link?.Url, ["isPublicLink"] = n.Link != null,
+            ["size"] = n.Data?.Length ?? 0, ["filecount"] = Children(n).Count(), ["fileLink"] = n.Link?.Url ?? $"{address}/file/{n.Id}", ["isPublicLink"] = n.Link != null,
             ["isLinkable"] = true, ["isShareable"] = true, ["parentFolderID"] = n.Parent, ["changedByUserName"] = n.ChangedBy.FullName,
             ["changedByUserId"] = n.ChangedBy.Id, ["publicLinkDetails"] = n.Link == null ? null : LinkJson(n), ["isArchived"] = false,
             ["thumbnailUrl"] = n.Folder ? null : $"download/{n.Id}/{Uri.EscapeDataString(n.Name)}", ["publicDownloadableAsPdf"] = false,
