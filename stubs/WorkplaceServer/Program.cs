@@ -13,7 +13,7 @@
 //     eve@example.com with "agent-key-2"; passhash = lowercase hex HMAC-SHA256 of the token keyed with the key (UTF-8)
 //   Projects: 1 "Marketing" > 2 "Campaigns" > 3 "plan.txt"; 4 "Archive" (read-only) > 5 "old.txt".
 // A file's fileLink is its team link, http://127.0.0.1:<port>/file/<id>, or its public link while one is enabled.
-// Start: mono WorkplaceServer.exe <port>   (127.0.0.1 only; runs until standard input closes or Ctrl+C)
+// Start: mono WorkplaceServer.exe <port> [host name]   (127.0.0.1 only; runs until standard input closes or Ctrl+C)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +69,8 @@ namespace WorkplaceServer
             var listener = new HttpListener();
             address = $"http://127.0.0.1:{int.Parse(args[0])}";
             listener.Prefixes.Add(address + "/");
+            // A host name given as well (one that /etc/hosts points at this machine) is answered too, for a TLS front on 443.
+            foreach (var host in args.Skip(1)) listener.Prefixes.Add($"http://{host}:{args[0]}/");
             listener.Start();
             Console.WriteLine($"Workplace client API stand-in listening on http://127.0.0.1:{args[0]}/clientapi/");
             new Thread(() =>
