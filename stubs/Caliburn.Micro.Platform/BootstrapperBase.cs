@@ -1,5 +1,5 @@
 // Stand-in for Caliburn.Micro's WPF platform part: BootstrapperBase sets the WPF platform provider, runs
-// Configure, points IoC at the bootstrapper and, with an Application, starts from its Startup event.
+// Configure and points IoC at the bootstrapper.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -8,11 +8,8 @@ namespace Caliburn.Micro
 {
     public abstract class BootstrapperBase
     {
-        private readonly bool useApplication;
-
         protected BootstrapperBase(bool useApplication = true)
         {
-            this.useApplication = useApplication;
         }
 
         public void Initialize()
@@ -22,8 +19,6 @@ namespace Caliburn.Micro
             IoC.GetInstance = GetInstance;
             IoC.GetAllInstances = GetAllInstances;
             IoC.BuildUp = BuildUp;
-            if (useApplication)
-                Application.Current.Startup += OnStartup;
         }
 
         protected abstract void Configure();

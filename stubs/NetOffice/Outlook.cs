@@ -17,7 +17,7 @@ namespace NetOffice.OutlookApi.Enums
 {
     public enum OlItemType { olMailItem = 0 }
 
-    public enum OlAttachmentType { olByValue = 1, olByReference = 4, olEmbeddeditem = 5, olOLE = 6 }
+    public enum OlAttachmentType { olByValue = 1, olByReference = 4, olEmbeddeditem = 5 }
 
     public enum OlUserPropertyType { olText = 1 }
 }
@@ -149,9 +149,6 @@ namespace NetOffice.OutlookApi
         public Application Application => new Application(this, A);
 
         public event Explorers_NewExplorerEventHandler NewExplorerEvent { add { A.newExplorer += value; } remove { A.newExplorer -= value; } }
-
-        /// <summary>Opens another explorer window (raises NewExplorerEvent).</summary>
-        public Explorer Add() => new Explorer(this, A.OpenExplorer());
     }
 
     /// <summary>A window showing one item, with the item's Word editor.</summary>
@@ -214,15 +211,6 @@ namespace NetOffice.OutlookApi
 
         public object ActiveInlineResponseWordEditor => R.inline == null ? null : new Document(this, R.inline.editor);
 
-        /// <summary>Starts writing the item in the reading pane: activates the explorer, raises InlineResponseEvent.</summary>
-        public void ShowInlineResponse(MailItem item)
-        {
-            var explorer = R;
-            explorer.inline = (MailItem)item.UnderlyingObject;
-            explorer.app.Activate(explorer);
-            explorer.inlineResponse?.Invoke(new MailItem(null, explorer.inline));
-        }
-
         public void Close()
         {
             var explorer = R;
@@ -253,7 +241,6 @@ namespace NetOffice.OutlookApi
         internal string subject, to;
         internal Inspector inspector;
         private int size;
-        private bool sent;
         internal MailItem_SendEventHandler send;
         internal MailItem_CloseEventHandler close;
         internal MailItem_AttachmentRemoveEventHandler attachmentRemove;
@@ -291,8 +278,6 @@ namespace NetOffice.OutlookApi
 
         public int Size => R.size;
 
-        public bool Sent => R.sent;
-
         public string ConversationIndex => R.conversationIndex;
 
         public Attachments Attachments => new Attachments(this, R);
@@ -320,15 +305,13 @@ namespace NetOffice.OutlookApi
             else mail.app.Activate(mail.inspector);
         }
 
-        /// <summary>Raises SendEvent; unless a handler cancels, the mail is sent and its inspector or inline response closes.</summary>
+        /// <summary>Raises SendEvent; unless a handler cancels, the mail is sent and its inspector closes.</summary>
         public void Send()
         {
             var mail = R;
             var cancel = false;
             mail.send?.Invoke(ref cancel);
             if (cancel) return;
-            mail.sent = true;
-            foreach (var explorer in mail.app.explorers.Where(e => e.inline == mail)) explorer.inline = null;
             mail.inspector?.Close();
         }
     }
@@ -347,14 +330,14 @@ namespace NetOffice.OutlookApi
         internal override Attachment Wrap(object root) => new Attachment(this, root);
 
         /// <summary>Attaches a copy of the file at source. Fails with E_FAIL when the mail's limit would be exceeded.</summary>
-        public Attachment Add(object source, OlAttachmentType type = OlAttachmentType.olByValue, int position = 0, string displayName = null)
+        public Attachment Add(object source, OlAttachmentType type = OlAttachmentType.olByValue, int position = 0)
         {
             var mail = M;
             var path = (string)source;
             var data = File.ReadAllBytes(path);
             if (mail.attachments.Sum(a => a.data.Length) + data.Length > MaximumSize)
                 throw new COMException("The attachment size exceeds the allowable limit.", unchecked((int)0x80004005));
-            var attachment = new Attachment(mail, Path.GetFileName(path), displayName ?? Path.GetFileName(path), data, type, position);
+            var attachment = new Attachment(mail, Path.GetFileName(path), data, type, position);
             mail.attachments.Add(attachment);
             return new Attachment(this, attachment);
         }
@@ -363,16 +346,15 @@ namespace NetOffice.OutlookApi
     public class Attachment : COMObject
     {
         private readonly MailItem mail;
-        private readonly string fileName, displayName;
+        private readonly string fileName;
         internal readonly byte[] data;
         private readonly OlAttachmentType type;
         private readonly int position;
 
-        internal Attachment(MailItem mail, string fileName, string displayName, byte[] data, OlAttachmentType type, int position)
+        internal Attachment(MailItem mail, string fileName, byte[] data, OlAttachmentType type, int position)
         {
             this.mail = mail;
             this.fileName = fileName;
-            this.displayName = displayName;
             this.data = data;
             this.type = type;
             this.position = position;
@@ -384,14 +366,10 @@ namespace NetOffice.OutlookApi
 
         public string FileName => R.fileName;
 
-        public string DisplayName => R.displayName;
-
         /// <summary>1-based place in the mail's attachments; 0 once deleted.</summary>
         public int Index => R.mail.attachments.IndexOf(R) + 1;
 
         public int Position => R.position;
-
-        public int Size => R.data.Length;
 
         public OlAttachmentType Type => R.type;
 
@@ -447,8 +425,6 @@ namespace NetOffice.OutlookApi
         public UserProperty(COMObject parentObject, object underlyingObject) : base(parentObject, underlyingObject) { }
 
         private UserProperty R => (UserProperty)UnderlyingObject;
-
-        public string Name => R.name;
 
         public object Value { get => R.value; set => R.value = value; }
 

@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using NetOffice.WordApi.Enums;
@@ -49,10 +48,6 @@ namespace NetOffice.WordApi
         internal Document R => (Document)UnderlyingObject;
 
         public Application Application => R.application;
-
-        public Range Content => Range(0, R.text.Length);
-
-        public Range Range(int start, int end) => new Range(this, R, start, end);
 
         public Bookmarks Bookmarks => new Bookmarks(this, R);
 
@@ -186,15 +181,7 @@ namespace NetOffice.WordApi
 
         public int End { get; private set; }
 
-        public string Text
-        {
-            get => D.text.ToString(Start, End - Start);
-            set
-            {
-                D.Edit(Start, End - Start, value);
-                End = Math.Min(Start + value.Length, D.text.Length);
-            }
-        }
+        public string Text => D.text.ToString(Start, End - Start);
 
         public HTMLDivisions HTMLDivisions => new HTMLDivisions(this, D, Start, End, null);
     }
@@ -236,12 +223,10 @@ namespace NetOffice.WordApi
         public string TextToDisplay => Range.Text;
     }
 
-    /// <summary>A picture in the text; it takes one character and keeps the picture file's bytes.</summary>
+    /// <summary>A picture in the text; it takes one character.</summary>
     public class InlineShape : Anchored
     {
-        internal readonly byte[] picture;
-
-        internal InlineShape(Document document, Anchor anchor, byte[] picture) : base(document, anchor) { this.picture = picture; }
+        internal InlineShape(Document document, Anchor anchor) : base(document, anchor) { }
     }
 
     public class HTMLDivision : Anchored
@@ -275,15 +260,6 @@ namespace NetOffice.WordApi
         public Bookmark this[string name] => D.bookmarks.Find(b => string.Equals(b.Name, name, StringComparison.OrdinalIgnoreCase));
 
         public bool Exists(string name) => this[name] != null;
-
-        /// <summary>Marks the range with the name; a bookmark of that name moves there.</summary>
-        public Bookmark Add(string name, Range range)
-        {
-            D.bookmarks.RemoveAll(b => string.Equals(b.Name, name, StringComparison.OrdinalIgnoreCase));
-            var bookmark = new Bookmark(D, D.Track(range.Start, range.End), name);
-            D.bookmarks.Add(bookmark);
-            return bookmark;
-        }
     }
 
     public class Hyperlinks : COMCollection<Hyperlink>
@@ -321,9 +297,8 @@ namespace NetOffice.WordApi
         /// <summary>Puts the picture in place of the range.</summary>
         public InlineShape AddPicture(string fileName, bool linkToFile, bool saveWithDocument, Range range)
         {
-            var picture = File.ReadAllBytes(fileName);
             D.Edit(range.Start, range.End - range.Start, "\x01");
-            var shape = new InlineShape(D, D.Track(range.Start, range.Start + 1), picture);
+            var shape = new InlineShape(D, D.Track(range.Start, range.Start + 1));
             D.shapes.Add(shape);
             return shape;
         }
@@ -348,13 +323,6 @@ namespace NetOffice.WordApi
 
         /// <summary>How many divisions enclose this part of the text.</summary>
         public int NestingLevel => D.divisions.Count(d => d != owner && d.anchor.Start <= start && d.anchor.End >= end);
-
-        public HTMLDivision Add(Range range)
-        {
-            var division = new HTMLDivision(D, D.Track(range.Start, range.End));
-            D.divisions.Add(division);
-            return division;
-        }
     }
 
     public class Paragraphs : COMCollection<Paragraph>

@@ -18,12 +18,4 @@ namespace Calrofen.OutlookPlugin.Annotations
     public sealed class NotNullAttribute : Attribute
     {
     }
-
-    /// <summary>
-    /// Marks a value that may be null, so callers must check it before use.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.ReturnValue)]
-    public sealed class CanBeNullAttribute : Attribute
-    {
-    }
 }

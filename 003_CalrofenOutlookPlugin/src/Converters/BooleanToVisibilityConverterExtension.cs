@@ -8,7 +8,7 @@ namespace Calrofen.OutlookPlugin.Converters
     /// Provides <see cref="BooleanToVisibilityConverter"/> instance via XAML markup system:
     /// <example>
     /// <code>
-    /// xmlns:conv="clr-namespace:Calrofen.OutlookPlugin.Converters;assembly=Calrofen.OutlookPlugin"
+    /// xmlns:conv="clr-namespace:Calrofen.OutlookPlugin.Converters;assembly=OutlookPlugin"
     /// 
     /// &lt;UserControl.Resources&gt;
     ///    &lt;conv:BooleanToVisibilityConverterExtension x:Key="BooleanToVisibilityConverter" /&gt;

@@ -4,7 +4,7 @@ namespace Calrofen.OutlookPlugin.Converters
     /// Provides <see cref="BrandImageConverter"/> instance via XAML markup system:
     /// <example>
     /// <code>
-    /// xmlns:converters="clr-namespace:Calrofen.OutlookPlugin.Converters;assembly=Calrofen.OutlookPlugin"
+    /// xmlns:converters="clr-namespace:Calrofen.OutlookPlugin.Converters;assembly=OutlookPlugin"
     /// 
     /// &lt;UserControl.Resources&gt;
     ///    &lt;converters:BrandImageConverterExtension x:Key="BrandImageConverter" /&gt;

@@ -9,13 +9,12 @@ namespace Calrofen.OutlookPlugin.Helpers
     /// </summary>
     public static class HaackFormatter
     {
-        private static readonly Regex Placeholder = new Regex(@"\{\{|\}\}|\{(?<name>[A-Za-z_][\w.]*)(?::(?<format>[^{}]*))?\}", RegexOptions.Compiled);
+        private static readonly Regex Placeholder = new Regex(@"\{(?<name>[A-Za-z_]\w*)\}", RegexOptions.Compiled);
 
         /// <summary>
-        /// A placeholder names a property, or a dotted property path, and may add a format after a
-        /// colon: "{Created:yyyy}". Positional placeholders such as "{0}", doubled braces and names
-        /// the source has no property for stay as they are, so string.Format can still fill the
-        /// text afterwards. A null text gives null.
+        /// A placeholder names a property of the source. Positional placeholders such as "{0}" and names
+        /// the source has no property for stay as they are, so string.Format can still fill the text
+        /// afterwards. A null text gives null.
         /// </summary>
         public static string HaackFormat(string format, object source)
         {
@@ -26,28 +25,8 @@ namespace Calrofen.OutlookPlugin.Helpers
 
             return Placeholder.Replace(format, match =>
             {
-                var name = match.Groups["name"];
-                if (!name.Success)
-                {
-                    return match.Value;
-                }
-
-                object value = source;
-                foreach (var propertyName in name.Value.Split('.'))
-                {
-                    var property = value?.GetType().GetProperty(propertyName);
-                    if (property == null)
-                    {
-                        return match.Value;
-                    }
-
-                    value = property.GetValue(value);
-                }
-
-                var valueFormat = match.Groups["format"];
-                return valueFormat.Success && value is IFormattable formattable
-                    ? formattable.ToString(valueFormat.Value, CultureInfo.CurrentCulture)
-                    : Convert.ToString(value, CultureInfo.CurrentCulture);
+                var property = source?.GetType().GetProperty(match.Groups["name"].Value);
+                return property == null ? match.Value : Convert.ToString(property.GetValue(source), CultureInfo.CurrentCulture);
             });
         }
     }

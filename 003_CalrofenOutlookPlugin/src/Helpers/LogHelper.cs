@@ -1,7 +1,4 @@
-using System.IO;
-using System.Linq;
 using NLog;
-using NLog.Targets;
 
 namespace Calrofen.OutlookPlugin.Helpers
 {
@@ -9,7 +6,7 @@ namespace Calrofen.OutlookPlugin.Helpers
     {
         /// <summary>
         /// The folder the plugin logs into: the NLog variable logDirectoryVar of the loaded
-        /// configuration, else the folder of its first file target; null without either.
+        /// configuration; null without it.
         /// </summary>
         public static string ComputeCurrentLogFolder()
         {
@@ -19,14 +16,9 @@ namespace Calrofen.OutlookPlugin.Helpers
                 return null;
             }
 
-            var logEvent = LogEventInfo.CreateNullEvent();
-            if (configuration.Variables.TryGetValue(Constants.NLogVariableLogDirectoryVar, out var logDirectory))
-            {
-                return logDirectory.Render(logEvent);
-            }
-
-            var fileTarget = configuration.AllTargets.OfType<FileTarget>().FirstOrDefault();
-            return fileTarget == null ? null : Path.GetDirectoryName(fileTarget.FileName.Render(logEvent));
+            return configuration.Variables.TryGetValue(Constants.NLogVariableLogDirectoryVar, out var logDirectory)
+                ? logDirectory.Render(LogEventInfo.CreateNullEvent())
+                : null;
         }
     }
 }

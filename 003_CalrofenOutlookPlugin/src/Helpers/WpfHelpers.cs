@@ -9,15 +9,14 @@ namespace Calrofen.OutlookPlugin.Helpers
     public static class WpfHelpers
     {
         /// <summary>
-        /// Settings shared by the plugin's windows: the brand's window icon, centred on the screen,
-        /// resizable, with a normal border; callers then set sizes.
+        /// Settings shared by the plugin's windows: the brand's window icon, resizable, with a normal
+        /// border; callers then set sizes.
         /// </summary>
         public static WindowsSettings GetDefaultWindowSettings(IBrandingImages brandingImages)
         {
             return new WindowsSettings
             {
                 Icon = GetImageSourceFromResourceName(brandingImages, brandingImages.WindowIconResourceName),
-                WindowStartupLocation = WindowStartupLocation.CenterScreen,
                 ResizeMode = ResizeMode.CanResize,
                 SizeToContent = SizeToContent.Manual,
                 WindowStyle = WindowStyle.SingleBorderWindow
@@ -77,8 +76,6 @@ namespace Calrofen.OutlookPlugin.Helpers
 
         public WindowStyle? WindowStyle { get; set; }
 
-        public WindowStartupLocation? WindowStartupLocation { get; set; }
-
         public ImageSource Icon { get; set; }
 
         /// <summary>
@@ -94,7 +91,6 @@ namespace Calrofen.OutlookPlugin.Helpers
             Add(settings, nameof(ResizeMode), ResizeMode);
             Add(settings, nameof(SizeToContent), SizeToContent);
             Add(settings, nameof(WindowStyle), WindowStyle);
-            Add(settings, nameof(WindowStartupLocation), WindowStartupLocation);
             Add(settings, nameof(Icon), Icon);
             return settings;
         }

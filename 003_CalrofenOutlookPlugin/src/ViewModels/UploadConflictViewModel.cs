@@ -54,15 +54,5 @@ namespace Calrofen.OutlookPlugin.ViewModels
             ButtonNoContent = LocalizedStrings.UploadConflictView_Button_Overwrite_Content;
             ButtonNoTooltip = LocalizedStrings.UploadConflictView_Button_Overwrite_Tooltip;
         }
-
-        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
-        {
-            await base.OnDeactivateAsync(close, cancellationToken);
-
-            if (close && Result == ExtendedDialogResult.Empty)
-            {
-                Result = new ExtendedDialogResult(DialogSimpleResult.Cancel);
-            }
-        }
     }
 }
