@@ -238,7 +238,7 @@ namespace NetOffice.OutlookApi
         internal readonly List<Attachment> attachments = new List<Attachment>();
         internal readonly List<UserProperty> properties = new List<UserProperty>();
         internal readonly string conversationIndex;
-        internal string subject, to;
+        internal string subject = "", to;
         internal Inspector inspector;
         private int size;
         internal MailItem_SendEventHandler send;
