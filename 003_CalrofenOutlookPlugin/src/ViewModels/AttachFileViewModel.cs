@@ -398,8 +398,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
             // and attach-public-link.
             SelectedFileInfo.PublicLink = publicLink;
             SelectedFileInfo.IsPublicLink = true;
-            // FileLink becomes the public URL, or null when the server returned no link.
-            FileLink = publicLink?.FileLink;
+            // The file's link is now its public link, as the server lists it, and AttachTeamLink attaches it.
+            SelectedFileInfo.FileLink = publicLink?.FileLink ?? SelectedFileInfo.FileLink;
             SelectedFileInfoPropertyChanged();
 
             // Shown through ErrorMessage, which doubles as the status line.
