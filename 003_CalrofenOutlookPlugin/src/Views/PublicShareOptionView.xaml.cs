@@ -15,5 +15,9 @@ namespace Calrofen.OutlookPlugin.Views
         {
             InitializeComponent();
         }
+
+        // A PasswordBox has no bindable password, so no convention reaches the model's SharePassword.
+        private void SharePassword_PasswordChanged(object sender, System.Windows.RoutedEventArgs e) =>
+            ((ViewModels.PublicShareOptionViewModel)DataContext).SharePassword = ((System.Windows.Controls.PasswordBox)sender).Password;
     }
 }
