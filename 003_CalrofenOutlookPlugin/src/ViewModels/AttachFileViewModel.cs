@@ -398,8 +398,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
             // and attach-public-link.
             SelectedFileInfo.PublicLink = publicLink;
             SelectedFileInfo.IsPublicLink = true;
-            // The file's link is now its public link, as the server lists it, and AttachTeamLink attaches it.
-            SelectedFileInfo.FileLink = publicLink?.FileLink ?? SelectedFileInfo.FileLink;
+            // The file's link, which AttachTeamLink attaches, becomes the public URL, or null when the
+            // server returned no link.
+            SelectedFileInfo.FileLink = publicLink?.FileLink;
             SelectedFileInfoPropertyChanged();
 
             // Shown through ErrorMessage, which doubles as the status line.

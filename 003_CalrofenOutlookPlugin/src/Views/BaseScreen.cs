@@ -71,6 +71,7 @@ namespace Calrofen.OutlookPlugin.Views
             // Localization must come first because the status and changed-by converters take its
             // string table.
             var localizationProvider = InitializeLocalizationFromCultureInfo(branding, cultureInfo);
+            Resources.Add("LocalizationProvider", localizationProvider);
 
             var fileLinkStatusConverter = new FileLinkStatusConverter(localizationProvider.LocalizedStrings);
             // Resources.Add throws on a duplicate key, so each key must stay unique within this
