@@ -10,6 +10,9 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class AddFolderView : BaseScreen
     {
-        public AddFolderView() => InitializeComponent();
+        public AddFolderView()
+        {
+            InitializeComponent();
+        }
     }
 }

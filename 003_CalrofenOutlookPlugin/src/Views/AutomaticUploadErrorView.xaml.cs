@@ -10,6 +10,9 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class AutomaticUploadErrorView : BaseScreen
     {
-        public AutomaticUploadErrorView() => InitializeComponent();
+        public AutomaticUploadErrorView()
+        {
+            InitializeComponent();
+        }
     }
 }

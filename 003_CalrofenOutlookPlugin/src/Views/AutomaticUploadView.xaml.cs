@@ -10,6 +10,9 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class AutomaticUploadView : BaseScreen
     {
-        public AutomaticUploadView() => InitializeComponent();
+        public AutomaticUploadView()
+        {
+            InitializeComponent();
+        }
     }
 }

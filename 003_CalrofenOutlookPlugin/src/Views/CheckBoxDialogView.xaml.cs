@@ -10,6 +10,9 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class CheckBoxDialogView : BaseScreen
     {
-        public CheckBoxDialogView() => InitializeComponent();
+        public CheckBoxDialogView()
+        {
+            InitializeComponent();
+        }
     }
 }

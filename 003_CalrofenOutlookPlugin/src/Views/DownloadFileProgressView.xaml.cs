@@ -12,6 +12,9 @@ namespace Calrofen.OutlookPlugin.Views
     [SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented", Justification = "Reviewed.")]
     public partial class DownloadFileProgressView : BaseScreen
     {
-        public DownloadFileProgressView() => InitializeComponent();
+        public DownloadFileProgressView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -13,6 +13,9 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class ExplorerPanelView : BaseScreen
     {
-        public ExplorerPanelView() => InitializeComponent();
+        public ExplorerPanelView()
+        {
+            InitializeComponent();
+        }
     }
 }

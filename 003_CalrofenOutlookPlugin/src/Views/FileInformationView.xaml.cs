@@ -9,6 +9,9 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class FileInformationView : BaseScreen
     {
-        public FileInformationView() => InitializeComponent();
+        public FileInformationView()
+        {
+            InitializeComponent();
+        }
     }
 }

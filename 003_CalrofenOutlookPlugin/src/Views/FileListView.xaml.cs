@@ -12,7 +12,10 @@ namespace Calrofen.OutlookPlugin.Views
     /// </summary>
     public partial class FileListView : BaseScreen
     {
-        public FileListView() => InitializeComponent();
+        public FileListView()
+        {
+            InitializeComponent();
+        }
 
         // No convention reaches these two model methods: a double-clicked row opens its folder, a chosen crumb goes back up to it.
         private void FileList_MouseDoubleClick(object sender, MouseButtonEventArgs e) => (DataContext as FileListViewModel)?.RowDoubleClick();

@@ -14,6 +14,9 @@ namespace Calrofen.OutlookPlugin.Views
         Justification = "Reviewed")]
     public partial class PublicShareSettingsWrapView : BaseScreen
     {
-        public PublicShareSettingsWrapView() => InitializeComponent();
+        public PublicShareSettingsWrapView()
+        {
+            InitializeComponent();
+        }
     }
 }
