@@ -191,11 +191,10 @@ namespace NetOffice.OutlookApi
         public event Inspector_CloseEventHandler CloseEvent { add { R.close += value; } remove { R.close -= value; } }
     }
 
-    /// <summary>A folder window; a reply written in its reading pane is its active inline response.</summary>
+    /// <summary>A folder window. No reply is written in its reading pane here, so it has no active inline response.</summary>
     public class _Explorer : COMObject
     {
         internal readonly Application app;
-        internal MailItem inline;
         internal Explorer_CloseEventHandler close;
         internal Explorer_InlineResponseEventHandler inlineResponse;
 
@@ -207,9 +206,9 @@ namespace NetOffice.OutlookApi
 
         public string Caption => "Inbox - Outlook";
 
-        public object ActiveInlineResponse => R.inline == null ? null : new MailItem(this, R.inline);
+        public object ActiveInlineResponse => null;
 
-        public object ActiveInlineResponseWordEditor => R.inline == null ? null : new Document(this, R.inline.editor);
+        public object ActiveInlineResponseWordEditor => null;
 
         public void Close()
         {
