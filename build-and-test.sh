@@ -4,4 +4,4 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Calrofen.slnx
 packages="$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')"
-mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" tests/*/bin/Debug/net48/*.Tests.dll -noshadow
+mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" tests/*/bin/Debug/net48/*.Tests.dll -noshadow -parallel none
