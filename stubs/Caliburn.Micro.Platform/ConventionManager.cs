@@ -37,6 +37,7 @@ namespace Caliburn.Micro
             AddElementConvention<ContentControl>(ContentControl.ContentProperty, "DataContext", null);
             AddElementConvention<ButtonBase>(ContentControl.ContentProperty, "DataContext", "Click");
             AddElementConvention<ToggleButton>(ToggleButton.IsCheckedProperty, "IsChecked", "Click");
+            AddElementConvention<MenuItem>(HeaderedItemsControl.HeaderProperty, "DataContext", "Click");
         }
 
         /// <summary>
