@@ -1,6 +1,7 @@
 // Plays Outlook's part for the add-in, as Outlook can't be had: with the NetOffice stand-in's in-memory Outlook it
 // creates ObveniaOutlookAddIn, connects it, asks for both ribbons, presses the add-in's buttons on a new mail in an
-// inspector and sends the mail with an attachment. The dialogs are WPF windows, so this runs on Windows.
+// inspector and sends the mail, with a recipient, a subject and an attachment. The dialogs are WPF windows, so this
+// runs on Windows.
 using System;
 using System.IO;
 using Calrofen.OutlookPlugin;
@@ -46,6 +47,8 @@ namespace OutlookHost
 
             var file = Path.Combine(Path.GetTempPath(), "OutlookHost report.txt");
             File.WriteAllText(file, "Figures of the quarter.");
+            mail.To = "anna@example.com";
+            mail.Subject = "Quarterly report";
             mail.Attachments.Add(file);
             Console.WriteLine($"Sending the mail with the attachment '{Path.GetFileName(file)}'");
             mail.Send();
