@@ -36,6 +36,7 @@ namespace UpdateHelper.Tests
         [Theory]
         [InlineData("1", true)]
         [InlineData("0", false)]
+        [InlineData("1\r\n", true)]
         [InlineData("yes", false)]
         public void Parse_AutoUpdateFlag(string value, bool expected)
         {
@@ -43,13 +44,14 @@ namespace UpdateHelper.Tests
         }
 
         [Fact]
-        public void ComputeDomain_LiveIsPlainDomain_OtherTypesArePrefixed_InvalidTypeThrows()
+        public async Task ComputeDomain_LiveIsPlainDomain_OtherTypesArePrefixed_InvalidTypeThrows()
         {
             var branding = new PelvaLining();
             Assert.Equal("update.vendor.example", branding.ComputeDomain((string)null));
             Assert.Equal("update.vendor.example", branding.ComputeDomain("live"));
             Assert.Equal("qa2-update.vendor.example", branding.ComputeDomain("qa2"));
             Assert.Throws<InvalidOperationException>(() => branding.ComputeDomain("qa.evil"));
+            Assert.Null(await new ServerConfigurationClient(new HttpClient()).DownloadTrustedCertificates(branding, new DesktopAgentConfiguration { InstallType = "qa.evil" }));
         }
 
         [Fact]

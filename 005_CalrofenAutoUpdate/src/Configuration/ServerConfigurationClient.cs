@@ -24,10 +24,10 @@ namespace Calrofen.AutoUpdate.Configuration
         /// </summary>
         public async Task<string> DownloadTrustedCertificates(IBranding branding, IDesktopAgentInstallType configuration)
         {
-            string domain = branding.ComputeDomain(configuration);
-            string url = "https://" + domain + "/update/certificates.txt";
             try
             {
+                string domain = branding.ComputeDomain(configuration);
+                string url = "https://" + domain + "/update/certificates.txt";
                 Log.Info("Downloading trusted certificates information from '" + url + "'");
                 var data = await Client.GetStringAsync(url);
                 Log.Trace("Trusted certificates config:\n\n" + data);

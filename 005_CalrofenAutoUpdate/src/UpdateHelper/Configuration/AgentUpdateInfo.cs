@@ -26,17 +26,17 @@ namespace Calrofen.AutoUpdate.UpdateHelper.Configuration
         public static AgentUpdateInfo Parse(string versionFileContent)
         {
             var info = new AgentUpdateInfo();
-            // Splitting on '\n' leaves a trailing '\r' on CRLF lines, so values can end with '\r'.
-            var lines = versionFileContent.Split('\n');
+            // Lines end with either LF or CRLF, so no value keeps a trailing '\r'.
+            var lines = versionFileContent.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
             foreach (var line in lines)
             {
                 if (string.IsNullOrEmpty(line) || line.StartsWith("#") || line.StartsWith("\r"))
                 {
                     continue;
                 }
-                // A value containing '=' (such as a URL query) gives more than two parts and the
-                // whole line is dropped.
-                var parts = line.Split('=');
+                // Only the first '=' separates key and value, so a value such as a URL query keeps
+                // its own '=' signs.
+                var parts = line.Split(new[] { '=' }, 2);
                 if (parts.Length != 2)
                 {
                     Log.Warn("Line does not contain key=value pair.");
