@@ -334,10 +334,10 @@ namespace Calrofen.AutoUpdate.UpdateHelper
         return true;
       }
 
+      // Each call opens its own channel to the agent on the loopback address and shuts it down.
+      var channel = new Channel("127.0.0.1", configuration.AgentGrpcPort, ChannelCredentials.Insecure);
       try
       {
-        // Each call opens its own channel to the agent on the loopback address.
-        var channel = new Channel("127.0.0.1", configuration.AgentGrpcPort, ChannelCredentials.Insecure);
         var service = new Calrofen.Client.AutoUpdate.AgentAutoUpdateService.AgentAutoUpdateServiceClient(channel);
         var empty = new Google.Protobuf.WellKnownTypes.Empty();
         var deadline = DateTimeOffset.UtcNow.AddMilliseconds(500);
@@ -352,6 +352,10 @@ namespace Calrofen.AutoUpdate.UpdateHelper
         Log.Error(e, "Failed to notify Agent about auto update. Will continue with update.");
         return true;
       }
+      finally
+      {
+        await channel.ShutdownAsync();
+      }
     }
 
     private static async Task ReportExitCodeToAgent(IDesktopAgentConfiguration configuration, int exitCode, CancellationToken token)
@@ -363,9 +367,9 @@ namespace Calrofen.AutoUpdate.UpdateHelper
         return;
       }
 
+      var channel = new Channel("127.0.0.1", configuration.AgentGrpcPort, ChannelCredentials.Insecure);
       try
       {
-        var channel = new Channel("127.0.0.1", configuration.AgentGrpcPort, ChannelCredentials.Insecure);
         var service = new Calrofen.Client.AutoUpdate.AgentAutoUpdateService.AgentAutoUpdateServiceClient(channel);
         var info = new Calrofen.Client.AutoUpdate.AutoUpdateCompletedInfo
         {
@@ -378,6 +382,10 @@ namespace Calrofen.AutoUpdate.UpdateHelper
       catch (Exception e)
       {
         Log.Error(e, "Failed to notify Agent about finished update.");
+      }
+      finally
+      {
+        await channel.ShutdownAsync();
       }
     }
 
@@ -469,9 +477,12 @@ namespace Calrofen.AutoUpdate.UpdateHelper
           var buffer = new byte[4];
           // The service sends one Int32 in machine byte order; for example, bytes 01 00 00 00 give
           // exit code 1.
-          await pipeServer.ReadAsync(buffer, 0, buffer.Length, token);
+          var bytesRead = await pipeServer.ReadAsync(buffer, 0, buffer.Length, token);
           pipeServer.Disconnect();
-          exitCode = BitConverter.ToInt32(buffer, 0);
+          if (bytesRead == buffer.Length)
+          {
+            exitCode = BitConverter.ToInt32(buffer, 0);
+          }
           Log.Info($"Auto Update service reported exit code {exitCode}");
         }
       }

@@ -88,14 +88,19 @@ namespace Calrofen.AutoUpdate.UpdateHelper
 
                     Log?.Info("Checking for old existing scheduled tasks...");
 
-                    // Every task in the folder is deleted, whatever its name; a failed delete is
-                    // logged and the rest continue.
+                    // Every task in the folder is deleted but other users' update tasks, which carry
+                    // their own SID; a failed delete is logged and the rest continue.
                     if (productFolder.Tasks.Count > 0)
                     {
                         Log?.Info($"Product folder already contains {productFolder.Tasks.Count} scheduled tasks. Deleting old tasks...");
 
                         foreach (Microsoft.Win32.TaskScheduler.Task task in productFolder.EnumerateTasks())
                         {
+                            if (task.Name != taskName && task.Name.StartsWith(branding.ProductName + " Update - ", StringComparison.Ordinal))
+                            {
+                                continue;
+                            }
+
                             try
                             {
                                 productFolder.DeleteTask(task.Name, false);
