@@ -48,8 +48,7 @@ namespace Calrofen.OutlookPlugin
                 {
                     if (key != null)
                     {
-                        // This key is not disposed, unlike the current-user key above.
-                        IRegistryKey wplMachineKey = registry.LocalMachine.OpenSubKey(WorkplaceRegistryPath);
+                        using IRegistryKey wplMachineKey = registry.LocalMachine.OpenSubKey(WorkplaceRegistryPath);
 
                         //System seems to always have 2 entries... 1 from upgrade, 1 for prod reference
                         if (wplMachineKey != null && wplMachineKey.ValueCount > 2)
@@ -58,7 +57,7 @@ namespace Calrofen.OutlookPlugin
                         }
                         
                         // Verify VFS shell is configured for Outlook folder
-                        IRegistryKey shellFolders = registry.CurrentUser.OpenSubKey(WORKPLACE_VFS_SHELL_PATH);
+                        using IRegistryKey shellFolders = registry.CurrentUser.OpenSubKey(WORKPLACE_VFS_SHELL_PATH);
                         // When the shell key or its Folders value is missing, the choice from the
                         // machine-key count stands.
                         if (shellFolders != null)
