@@ -114,7 +114,7 @@ namespace Calrofen.OutlookPlugin
             System.Threading.Thread.CurrentThread.CurrentCulture = currentCulture;
             System.Threading.Thread.CurrentThread.CurrentUICulture = currentCulture;
             string sampleValue = ResourceManager.GetResourceSet(currentCulture, true, true).GetString("FileInformationView_NoFileSelected");
-            throw new InvalidOperationException("PreloadCulture " + cultureName + ": " + sampleValue);
+            LogManager.GetCurrentClassLogger().Trace("PreloadCulture " + cultureName + ": " + sampleValue);
         }
 
         /// <summary>

@@ -795,8 +795,8 @@ namespace Calrofen.OutlookPlugin
     }
 
     /// <summary>
-    /// This is async void, so exceptions thrown after the await are not caught by the ribbon
-    /// action's try/catch. The COM wrappers created from control.Context are released in the
+    /// This is async void, so the ribbon action's try/catch never sees its exceptions: they are
+    /// logged and shown here. The COM wrappers created from control.Context are released in the
     /// finally block.
     /// </summary>
     private async void ExecuteAttachFile(IRibbonControl control, bool isInspector)
@@ -872,6 +872,11 @@ namespace Calrofen.OutlookPlugin
         }
 
         Log.Trace("User closed Attach link dialog.");
+      }
+      catch (Exception ex)
+      {
+        Log.Error(ex, "Attaching a file or its link failed.");
+        MessageBox.Show(Strings.BaseView_DefaultError_Description, Strings.BaseView_AttachLink_Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
       finally
       {
@@ -1653,8 +1658,9 @@ namespace Calrofen.OutlookPlugin
           }
         }
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        Log.Error(ex, "Failed to check the DA agent's plugin version.");
       }
 
       return isDAInstalled;

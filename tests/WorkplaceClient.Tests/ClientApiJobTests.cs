@@ -148,6 +148,7 @@ namespace WorkplaceClient.Tests
             service.OnError((message, exception) => failure = (message, exception));
             await service.FileInfoAsync("", 999, info => { });
             Assert.Equal(("The file was not found.", "fileNotFound"), (failure.Message, ((ClientApiException)failure.Error).ErrorCode));
+            Assert.EndsWith("ReqId={7})", new CommandContext("file:info", 1, new Uri("http://host/"), "{7}").ToString());
         }
 
         [Fact]

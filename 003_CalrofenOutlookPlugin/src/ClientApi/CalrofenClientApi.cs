@@ -716,9 +716,9 @@ namespace Calrofen.OutlookPlugin.ClientApi
                 try
                 {
                     // A fresh HttpRequestMessage is built on every attempt because HttpClient
-                    // refuses to send the same request message twice. The content object is the
-                    // same one across attempts.
-                    var httpRequestMessage = new HttpRequestMessage(HttpMethod.Post, commandUri) { Content = content };
+                    // refuses to send the same request message twice. Each attempt wraps the same
+                    // content, which HttpClient would otherwise dispose after the first send.
+                    var httpRequestMessage = new HttpRequestMessage(HttpMethod.Post, commandUri) { Content = new AttemptContent(content) };
 
                     httpRequestMessage.Headers.Add(ClientApiProtocolVersionHeaderKey, ClientApiProtocolVersion2FactorAuth);
 
@@ -1012,6 +1012,32 @@ namespace Calrofen.OutlookPlugin.ClientApi
             content.AppendLine(responseBody);
 
             Log.Log(level, content.ToString());
+        }
+
+        /// <summary>
+        /// The body of one attempt: it writes the command's content and leaves it undisposed, so a
+        /// retry sends it again (a stream content starts again from its stream's start).
+        /// </summary>
+        private sealed class AttemptContent : HttpContent
+        {
+            private readonly HttpContent content;
+
+            public AttemptContent(HttpContent content)
+            {
+                this.content = content;
+                foreach (var header in content.Headers)
+                {
+                    Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+            }
+
+            protected override Task SerializeToStreamAsync(Stream stream, TransportContext context) => content.CopyToAsync(stream, context);
+
+            protected override bool TryComputeLength(out long length)
+            {
+                length = content.Headers.ContentLength ?? -1;
+                return length >= 0;
+            }
         }
     }
 }

@@ -30,14 +30,13 @@ namespace Calrofen.OutlookPlugin.ClientApi
         public string CommandReqId { get; private set; }
 
         /// <summary>
-        /// The string is already built by interpolation, so the invariant culture given to Format
-        /// does not apply to the values.
+        /// The values are formatted in the invariant culture and taken as they are, braces included.
         /// </summary>
         public override string ToString()
         {
             return string.Format(
                 CultureInfo.InvariantCulture,
-                $"'{CommandName}' (Id={CommandId}, Uri={CommandUri}, ReqId={CommandReqId})");
+                "'{0}' (Id={1}, Uri={2}, ReqId={3})", CommandName, CommandId, CommandUri, CommandReqId);
         }
     }
 }

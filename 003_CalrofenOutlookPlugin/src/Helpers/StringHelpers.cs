@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace Calrofen.OutlookPlugin.Helpers
 {
@@ -27,6 +28,14 @@ namespace Calrofen.OutlookPlugin.Helpers
         public static bool Contains(string source, string value, StringComparison comparison)
         {
             return source != null && source.IndexOf(value, comparison) >= 0;
+        }
+
+        /// <summary>
+        /// Replaces every occurrence of value, matched without regard to case.
+        /// </summary>
+        public static string ReplaceIgnoreCase(this string source, string value, string newValue)
+        {
+            return Regex.Replace(source, Regex.Escape(value), match => newValue, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
         }
 
         private static string ToReadableBytesString(long bytes, IFormatProvider formatProvider)

@@ -103,7 +103,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             catch (TaskCanceledException ex)
             {
                 // A TaskCanceledException without a requested cancel did not come from this
-                // dialog, so it is logged as an error.
+                // dialog, such as a timeout, so it is logged as an error and shown.
                 if (CancellationToken.IsCancellationRequested)
                 {
                     Log.Trace("User cancelled execution.");
@@ -111,7 +111,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 else
                 {
                     Log.Error(ex, $"Failed to initialize window ({nameof(AddFolderViewModel)}).");
+                    ErrorMessage = ex.Message;
                 }
+                return;
             }
             catch (ClientApiException clientApiEx)
             {
@@ -131,8 +133,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 Log.Error(ex, "Failed to add new folder to the FileInfo parent (Id={0}).", ParentFolderInfo.FileId);
                 return;
             }
-            // Reached after success. The ClientApiException and general handlers return first and
-            // leave the dialog open with ErrorMessage set.
+            // Reached after success. The handlers return first and leave the dialog open with
+            // ErrorMessage set, or closed by the user's cancel.
             await TryCloseAsync(true);
         }
 

@@ -93,18 +93,12 @@ namespace Calrofen.OutlookPlugin.ViewModels
         }
 
         /// <summary>
-        /// Takes a percentage from 0 to 100 and rounds it to whole percents. The culture's format
-        /// object can be read-only, and setting PercentDecimalDigits on it would throw, so a copy
-        /// is used.
+        /// Takes a percentage from 0 to 100 and rounds it to whole percents. PercentDecimalDigits
+        /// is set on a copy of the culture's format object, which is shared and can be read-only.
         /// </summary>
         internal static string FormatPercent(double value)
         {
-            var formatInfo = CultureInfo.CurrentUICulture.NumberFormat;
-            if (formatInfo.IsReadOnly)
-            {
-                formatInfo = (NumberFormatInfo) formatInfo.Clone();
-            }
-
+            var formatInfo = (NumberFormatInfo) CultureInfo.CurrentUICulture.NumberFormat.Clone();
             formatInfo.PercentDecimalDigits = 0;
             // "P" multiplies by 100, hence the division. For example, 42.6 becomes 0.426 and shows
             // as 43 %, with spacing set by the culture.
@@ -132,14 +126,10 @@ namespace Calrofen.OutlookPlugin.ViewModels
             {
                 await DownloadFileAsync();
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException) when (CancellationTokenSource.IsCancellationRequested)
             {
-                if (CancellationTokenSource.IsCancellationRequested)
-                {
-                    Log.Trace("User cancelled execution.");
-                    return;
-                }
-                Log.Error(ex, $"Failed to initialize window {GetType().Name} as {nameof(DownloadFileProgressViewModel)} type.");
+                // Any other cancellation, such as a timeout, is shown and closes the window below.
+                Log.Trace("User cancelled execution.");
             }
             catch (Exception ex)
             {

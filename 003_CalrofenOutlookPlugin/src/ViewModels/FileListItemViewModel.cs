@@ -155,7 +155,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 return null;
             }
 
-            var fileInfoId = FileInfo.FileId;
+            // An item without file info is the root entry, whose id is 0.
+            var fileInfoId = FileInfo?.FileId ?? 0;
             var filesCount = 0;
             IEnumerable<FileInfo> files = null;
 

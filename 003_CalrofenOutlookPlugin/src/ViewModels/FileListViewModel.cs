@@ -303,7 +303,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             // not cached, the walk ends and the path is cut short.
             while (currentFolder != null && currentFolder.IsFolder && currentFolder.FileId != StaticNodeToken)
             {
-                var parentFolderItem = Cache.Get(currentFolder.ParentFolderId).FirstOrDefault();
+                var parentFolderItem = Cache.Get(currentFolder.ParentFolderId)?.FirstOrDefault();
                 breadCrumbItems.Push(new FileListItemViewModel(currentFolder, parentFolderItem?.ParentFolder));
                 currentFolder = parentFolderItem?.ParentFolder;
             }

@@ -219,9 +219,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
             }
 
             var userId = sessionInfo.UserId;
-            // All three placeholders must appear, matched case-insensitively. The Replace calls
-            // below are ordinal and case-sensitive, so a placeholder written in another case
-            // passes this check but stays in the URL.
+            // All three placeholders must appear, matched case-insensitively, as they are replaced
+            // below.
             if (!StringHelpers.Contains(publicLinkViewTemplateUrl, FileIdKey, StringComparison.OrdinalIgnoreCase) ||
                 !StringHelpers.Contains(publicLinkViewTemplateUrl, SessionIdKey, StringComparison.OrdinalIgnoreCase) ||
                 !StringHelpers.Contains(publicLinkViewTemplateUrl, UserIdKey, StringComparison.OrdinalIgnoreCase))
@@ -233,9 +232,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
             // Example: the template ".../f/[fileID]?s=[sessionId]&u=[userID]" with file 42,
             // session "abc" and user 7 gives ".../f/42?s=abc&u=7".
             var publicLinkViewUrlResult = publicLinkViewTemplateUrl
-                .Replace(FileIdKey, fileId.ToString())
-                .Replace(SessionIdKey, sessionId)
-                .Replace(UserIdKey, userId.ToString());
+                .ReplaceIgnoreCase(FileIdKey, fileId.ToString())
+                .ReplaceIgnoreCase(SessionIdKey, sessionId)
+                .ReplaceIgnoreCase(UserIdKey, userId.ToString());
 
             // WebView2 navigates when Source is assigned. The legacy browser instead gets its URL
             // through the bound PublicLinkViewUrl property.

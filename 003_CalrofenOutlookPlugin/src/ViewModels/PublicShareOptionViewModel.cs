@@ -277,6 +277,8 @@ public class PublicShareOptionViewModel : BaseViewModel
 
 			isAutoUploadSetupEnabled = value;
 			NotifyOfPropertyChange(() => IsAutoUploadSetupEnabled);
+			NotifyOfPropertyChange(() => IsSettingsViewEnabled);
+			NotifyOfPropertyChange(() => IsPasswordValid);
 		}
 	}
 

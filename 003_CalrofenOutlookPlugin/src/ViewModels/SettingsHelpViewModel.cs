@@ -112,6 +112,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 if (value == this.contactUsPhone) return;
                 this.contactUsPhone = value;
                 NotifyOfPropertyChange(() => ContactUsPhone);
+                NotifyOfPropertyChange(() => IsContactUsPhoneVisible);
             }
         }
 
@@ -123,6 +124,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 if (value == this.contactUsMail) return;
                 this.contactUsMail = value;
                 NotifyOfPropertyChange(() => ContactUsMail);
+                NotifyOfPropertyChange(() => IsContactUsMailVisible);
             }
         }
 
@@ -134,6 +136,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 if (value == this.contactUsUrl) return;
                 this.contactUsUrl = value;
                 NotifyOfPropertyChange(() => ContactUsUrl);
+                NotifyOfPropertyChange(() => IsContactUsUrlVisible);
             }
         }
 
@@ -164,8 +167,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
         public bool CanContactUs => IsUserAuthenticated;
 
         /// <summary>
-        /// The three visibility flags are computed and never raised on their own, so bindings
-        /// reread them only when the view rebinds.
+        /// The three visibility flags are computed; the setters of phone, mail and address raise
+        /// them.
         /// </summary>
         public bool IsContactUsPhoneVisible => !string.IsNullOrWhiteSpace(ContactUsPhone);
 
@@ -318,23 +321,23 @@ namespace Calrofen.OutlookPlugin.ViewModels
         }
 
         /// <summary>
-        /// Assumes PartnerSupportInfo is not null; a null from the cache throws here when the
-        /// setter is called.
+        /// A null PartnerSupportInfo from the cache, such as after a logout, empties the contact
+        /// fields.
         /// </summary>
         private void PartnerSupportInfoChanged()
         {
             ContactUsDescription = LocalizedStrings.SettingsHelpView_Description_ContactUs_ContactMsp + " " +
-                                PartnerSupportInfo.SupportPartnerName;
+                                PartnerSupportInfo?.SupportPartnerName;
 
-            ContactUsPhone = PartnerSupportInfo.SupportPartnerPhone;
+            ContactUsPhone = PartnerSupportInfo?.SupportPartnerPhone;
 
-            ContactUsMail = PartnerSupportInfo.SupportPartnerEmail;
+            ContactUsMail = PartnerSupportInfo?.SupportPartnerEmail;
 
             // Falls back to the owner's website when the partner has none.
-            if (!string.IsNullOrWhiteSpace(PartnerSupportInfo.SupportPartnerWebsite))
+            if (!string.IsNullOrWhiteSpace(PartnerSupportInfo?.SupportPartnerWebsite))
                 ContactUsUrl = PartnerSupportInfo.SupportPartnerWebsite;
             else
-                ContactUsUrl = PartnerSupportInfo.SupportOwnerWebsite;
+                ContactUsUrl = PartnerSupportInfo?.SupportOwnerWebsite;
         }
 
         private async Task GetLoginInformationAsync()

@@ -30,10 +30,13 @@ namespace Calrofen.OutlookPlugin.Integration.Interop
             // IID of the OLE IOleWindow interface, which exposes the window handle of a COM window
             // object.
             var oleWindowIid = new Guid("00000114-0000-0000-C000-000000000046");
+            var unknownPointer = Marshal.GetIUnknownForObject(underlyingObject);
             Marshal.QueryInterface(
-                Marshal.GetIUnknownForObject(underlyingObject),
+                unknownPointer,
                 ref oleWindowIid,
                 out IntPtr interfacePointer);
+            // GetIUnknownForObject added a reference of its own.
+            Marshal.Release(unknownPointer);
             // A zero pointer means the object does not implement IOleWindow.
             if (interfacePointer == IntPtr.Zero)
             {

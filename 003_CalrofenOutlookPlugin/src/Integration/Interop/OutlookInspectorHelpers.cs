@@ -25,10 +25,13 @@ namespace Calrofen.OutlookPlugin.Integration.Interop
             }
 
             var oleWindowIid = new Guid("00000114-0000-0000-C000-000000000046");
+            var unknownPointer = Marshal.GetIUnknownForObject(underlyingObject);
             Marshal.QueryInterface(
-                Marshal.GetIUnknownForObject(underlyingObject),
+                unknownPointer,
                 ref oleWindowIid,
                 out IntPtr interfacePointer);
+            // GetIUnknownForObject added a reference of its own.
+            Marshal.Release(unknownPointer);
             if (interfacePointer == IntPtr.Zero)
             {
                 Log.Error("Failed to cast Outlook Inspector to IOleWindow. Inspector instance type: {0}.", underlyingObject.GetType());
