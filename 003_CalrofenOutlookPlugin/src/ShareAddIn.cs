@@ -906,16 +906,16 @@ namespace Calrofen.OutlookPlugin
       // name without clashing. The whole folder is deleted afterwards, even on error.
       string tempFolder = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(Path.GetRandomFileName()));
       Directory.CreateDirectory(tempFolder);
-      string filePath = Path.Combine(tempFolder, fileInfo.Name);
-      using (FileStream fileStream = File.Create(filePath))
-      {
-        // The stream is rewound first because the view model may already have read it to the end.
-        stream.Position = 0;
-        stream.CopyTo(fileStream);
-      }
-
       try
       {
+        string filePath = Path.Combine(tempFolder, fileInfo.Name);
+        using (FileStream fileStream = File.Create(filePath))
+        {
+          // The stream is rewound first because the view model may already have read it to the end.
+          stream.Position = 0;
+          stream.CopyTo(fileStream);
+        }
+
         var attachment = new UserPropertyAttachment(mailItem.Attachments.Add(filePath));
         var helper = new OutlookMailItemHelper(mailItem.ToInterface());
         helper.AddWorkplaceAttachment(attachment);

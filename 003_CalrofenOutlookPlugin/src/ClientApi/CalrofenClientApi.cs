@@ -443,7 +443,8 @@ namespace Calrofen.OutlookPlugin.ClientApi
             var commandContext = new CommandContext(relativeUrl, commandId, commandUri);
 
             var baseMessageHandler = this.CreateBaseHttpClientHandler();
-            var client = this.CreateBaseHttpClient(baseMessageHandler, TimeSpan.FromSeconds(20));
+            // The body is copied out below, so the client and its handler are disposed on return.
+            using var client = this.CreateBaseHttpClient(baseMessageHandler, TimeSpan.FromSeconds(20));
             HttpResponseMessage responseMessage = null;
 
             var retryCount = 0;
@@ -790,7 +791,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
                 throw new ClientApiException(errorDescription, commandContext, ProtocolInternalErrorCode);
             }
 
-            this.TraceHttpResponse(commandContext, responseMessage);
+            await this.TraceHttpResponse(commandContext, responseMessage);
 
             if (responseMessage.StatusCode == HttpStatusCode.NoContent)
             {

@@ -142,9 +142,9 @@ namespace Calrofen.OutlookPlugin.Integration
         }
 
         /// <summary>
-        /// A null result leaves the flag unchanged. Before Windows 10 build 1803 the flag is forced
-        /// off whatever the server says. Otherwise it is on only when the capability is exactly
-        /// "y".
+        /// A null result leaves the flag unchanged. Before Windows 10 version 1803 (build 17134)
+        /// the flag is forced off whatever the server says. Otherwise it is on only when the
+        /// capability is exactly "y".
         /// </summary>
         private void LogCapabilities(LoginResult result)
         {
@@ -157,7 +157,7 @@ namespace Calrofen.OutlookPlugin.Integration
                     result.Capabilities.TryGetValue("outlook_webshares", out webShares);
                 }
                 var osVersion = Environment.OSVersion.Version;
-                if (osVersion.Major < 10 || (osVersion.Major == 10 && osVersion.Build < 1803))
+                if (osVersion.Major < 10 || (osVersion.Major == 10 && osVersion.Build < 17134))
                 {
                     data.IsOfficeWebshares = false;
                     return;

@@ -73,7 +73,7 @@ namespace Calrofen.OutlookPlugin.Integration
                     string serverAddress = this.branding.ServerAddress;
 
                     string login;
-                    using (IRegistryKey key = registry.CurrentUser.OpenSubKey(configKeyPath))
+                    using (IRegistryKey key = configKeyPath == null ? null : registry.CurrentUser.OpenSubKey(configKeyPath))
                     {
                         if (key == null)
                         {
@@ -89,7 +89,7 @@ namespace Calrofen.OutlookPlugin.Integration
                         }
                     }
 
-                    using (IRegistryKey key = registry.CurrentUser.OpenSubKey(productRegPath))
+                    using (IRegistryKey key = productRegPath == null ? null : registry.CurrentUser.OpenSubKey(productRegPath))
                     {
                         if (key == null)
                         {

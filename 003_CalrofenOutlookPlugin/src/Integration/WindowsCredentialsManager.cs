@@ -101,6 +101,9 @@ namespace Calrofen.OutlookPlugin.Integration
                 // is zeroed before release.
                 if (credential.Attributes != IntPtr.Zero)
                 {
+                    // The user id copy and the marshaled keyword go with the attribute block.
+                    Marshal.FreeCoTaskMem(Marshal.PtrToStructure<CREDENTIAL_ATTRIBUTE>(credential.Attributes).Value);
+                    Marshal.DestroyStructure<CREDENTIAL_ATTRIBUTE>(credential.Attributes);
                     Marshal.FreeHGlobal(credential.Attributes);
                 }
                 if (credential.CredentialBlob != IntPtr.Zero)

@@ -131,6 +131,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             catch (Exception ex)
             {
                 Log.Error(ex, "Failed to add new folder to the FileInfo parent (Id={0}).", ParentFolderInfo.FileId);
+                ErrorMessage = ex.Message;
                 return;
             }
             // Reached after success. The handlers return first and leave the dialog open with

@@ -397,7 +397,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             // Writes the server's link onto the selected file so the button texts switch to edit
             // and attach-public-link.
             SelectedFileInfo.PublicLink = publicLink;
-            SelectedFileInfo.IsPublicLink = true;
+            SelectedFileInfo.IsPublicLink = publicLink != null;
             // The file's link, which AttachTeamLink attaches, becomes the public URL, or null when the
             // server returned no link.
             SelectedFileInfo.FileLink = publicLink?.FileLink;

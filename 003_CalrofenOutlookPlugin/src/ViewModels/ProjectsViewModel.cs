@@ -251,12 +251,11 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 return;
             }
 
+            // Captured so the image goes onto, and the log names, the file that was selected when
+            // the download started, even if the selection changes before it completes.
+            FileInfo fi = SelectedFileInfo;
             try
             {
-                // Captured so the image goes onto the file that was selected when the download
-                // started, even if the selection changes before it completes.
-                FileInfo fi = SelectedFileInfo;
-
                 IsLoadingThumbnail = true;
 
                 CalrofenClientApiService service = new CalrofenClientApiService(LocalizedStrings, CancellationToken);
@@ -278,27 +277,30 @@ namespace Calrofen.OutlookPlugin.ViewModels
             {
                 if (CancellationToken.IsCancellationRequested)
                 {
-                    // The log reads SelectedFileInfo again, which may already be another file or
-                    // null by the time the download fails.
-                    Log.Trace(string.Format("User cancelled execution to load thumbnail message of SelectedFileInfo (Id={0}).", SelectedFileInfo.FileId));
+                    Log.Trace(string.Format("User cancelled execution to load thumbnail message of SelectedFileInfo (Id={0}).", fi.FileId));
                 }
                 else
                 {
-                    Log.Error(ex, string.Format("Canceled to load thumbnail message of SelectedFileInfo (Id={0}).", SelectedFileInfo.FileId));
+                    Log.Error(ex, string.Format("Canceled to load thumbnail message of SelectedFileInfo (Id={0}).", fi.FileId));
                 }
             }
             catch (ClientApiException ex)
             {
-                Log.Error(string.Format("Failed to load thumbnail message of SelectedFileInfo (Id={0}). Reason: {1} ErroCode: {2}", SelectedFileInfo.FileId, ex.Message, ex.ErrorCode));
+                Log.Error(string.Format("Failed to load thumbnail message of SelectedFileInfo (Id={0}). Reason: {1} ErroCode: {2}", fi.FileId, ex.Message, ex.ErrorCode));
             }
             catch (Exception ex)
             {
-                Log.Error(ex, "Failed to load thumbnail of SelectedFileInfo (Id={0})", SelectedFileInfo.FileId);
+                Log.Error(ex, "Failed to load thumbnail of SelectedFileInfo (Id={0})", fi.FileId);
             }
             finally
             {
                 // Resetting to false triggers OnIsLoadingThumbnailChanged, so the view rebinds to
-                // the new thumbnail even after a failure.
+                // the new thumbnail even after a failure. When an earlier download already reset
+                // it, the change is announced here.
+                if (!IsLoadingThumbnail)
+                {
+                    OnIsLoadingThumbnailChanged();
+                }
                 IsLoadingThumbnail = false;
             }
         }

@@ -95,6 +95,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 if (value == fileName) return;
                 fileName = value;
                 NotifyOfPropertyChange(() => FileName);
+                NotifyOfPropertyChange(() => DisplayName);
             }
         }
 
@@ -112,7 +113,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
         public override string DisplayName
         {
             // Always rebuilt from FileName, and the setter ignores assignments. The IsEditMode
-            // setter notifies DisplayName, but FileName changes do not.
+            // and FileName setters notify DisplayName.
             get => LocalizedStrings.PublicLinkSettingsView_Title_Part1 + " " + FileName;
             set { }
         }
@@ -341,15 +342,13 @@ namespace Calrofen.OutlookPlugin.ViewModels
 
         public void PublicLinkBrowserLegacy_OnLongRunningScriptDetected(object sender, WebViewControlLongRunningScriptDetectedEventArgs args)
         {
-            // The script is stopped only past 10000 ms, but ErrorMessage is set on every
-            // detection.
+            // The script is stopped only past 10000 ms, and only then ErrorMessage is set.
             if (args.ExecutionTime.TotalMilliseconds > MaxNavigationTimeoutMs)
             {
                 args.StopPageScriptExecution = true;
                 Log.Error("Long running script detected. Page loading interrupted.");
+                ErrorMessage = "Long running script detected. Page loading has been interrupted.";
             }
-
-            ErrorMessage = "Long running script detected. Page loading has been interrupted.";
         }
 
         public void PublicLinkBrowser_OnNavigationStarting(object sender, CoreWebView2NavigationStartingEventArgs args)
@@ -398,8 +397,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
             navigationCountdownTimer.Stop();
             Log.Trace($"NavigationCountdownTimer -> TIMEOUT HIT > {MaxNavigationTimeoutMs} ms");
 
-            // The flag is never reset, so for the rest of this view model's life completions go
-            // through the timeout branches and CloseWindow returns false.
+            // The flag stays set until the next navigation starts, so this navigation's completion
+            // goes through the timeout branches and CloseWindow returns false.
             isNavigationTimeoutHit = true;
 
             if (!isEdgeRuntimeAvailable)
@@ -438,6 +437,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
         /// </summary>
         private void Navigate()
         {
+            // Each navigation is judged on its own, whatever an earlier one's timeout.
+            isNavigationTimeoutHit = false;
+            wasTimeoutErrorDisplayed = false;
             Log.Trace($"Starting navigationCountdownTimer.");
             navigationCountdownTimer.Start();
         }

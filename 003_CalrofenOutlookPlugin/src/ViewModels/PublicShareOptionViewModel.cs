@@ -788,9 +788,8 @@ public class PublicShareOptionViewModel : BaseViewModel
 		settingValue = Config.GetConfigurationValue("FileUploadLimit");
 		if (!string.IsNullOrWhiteSpace(settingValue))
 		{
-			// Parsed as int although the property is double; a fractional value written elsewhere
-			// is ignored on load.
-			if (int.TryParse(settingValue, out int fileUploadLimitValue))
+			// Parsed as double, as the property is and as SaveSettings writes it.
+			if (double.TryParse(settingValue, out double fileUploadLimitValue))
 			{
 				FileUploadLimit = fileUploadLimitValue;
 			}

@@ -369,6 +369,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 selectedAutomaticUploadOption = value;
                 NotifyOfPropertyChange(() => SelectedAutomaticUploadOption);
                 NotifyOfPropertyChange(() => IsAutomaticUploadOptionControlsVisible);
+                NotifyOfPropertyChange(() => CanSaveSettings);
             }
         }
 

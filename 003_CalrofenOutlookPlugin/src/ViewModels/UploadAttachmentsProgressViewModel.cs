@@ -186,13 +186,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
         /// </summary>
         internal static string FormatPercent(double value)
         {
-                NumberFormatInfo numberFormatInfo = CultureInfo.CurrentUICulture.NumberFormat;
-                // A culture's NumberFormat can be read-only, and setting PercentDecimalDigits on a
-                // read-only instance throws. So it is cloned before the change.
-                if (numberFormatInfo.IsReadOnly)
-                {
-                    numberFormatInfo = (NumberFormatInfo)numberFormatInfo.Clone();
-                }
+                // A culture's NumberFormat is shared and can be read-only, so the change is made on
+                // a clone.
+                NumberFormatInfo numberFormatInfo = (NumberFormatInfo)CultureInfo.CurrentUICulture.NumberFormat.Clone();
 
                 numberFormatInfo.PercentDecimalDigits = 0;
                 return (value / 100).ToString("P", numberFormatInfo);
@@ -215,17 +211,12 @@ namespace Calrofen.OutlookPlugin.ViewModels
             {
                 await this.UploadAttachmentsAsync();
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException) when (this.CancellationTokenSource.IsCancellationRequested)
             {
                 // A cancellation after the token was cancelled means the window was closed during
-                // upload, so it is not reported to the user.
-                if (this.CancellationTokenSource.IsCancellationRequested)
-                {
-                    Log.Trace("User cancelled execution.");
-                    return;
-                }
-
-                Log.Error(ex, "Failed to initialize window " + this.GetType().Name + " as UploadAttachmentsProgressViewModel type.");
+                // upload, so it is not reported to the user. Any other, such as a timeout, is
+                // reported below.
+                Log.Trace("User cancelled execution.");
             }
             catch (Exception ex)
             {

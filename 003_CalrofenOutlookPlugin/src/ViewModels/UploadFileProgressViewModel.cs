@@ -109,13 +109,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
         /// </summary>
         internal static string FormatPercent(double value)
         {
-            var numberFormat = CultureInfo.CurrentUICulture.NumberFormat;
-            // Culture number formats are often read-only, so a clone is changed instead of the
-            // shared instance.
-            if (numberFormat.IsReadOnly)
-            {
-                numberFormat = (NumberFormatInfo)numberFormat.Clone();
-            }
+            // Culture number formats are shared and often read-only, so a clone is changed
+            // instead of the shared instance.
+            var numberFormat = (NumberFormatInfo)CultureInfo.CurrentUICulture.NumberFormat.Clone();
 
             numberFormat.PercentDecimalDigits = 0;
 
@@ -260,7 +256,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                     });
                 }
             }
-            catch (IOException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 Log.Error(ex, "Failed to open file to upload. Exception: ");
                 ErrorMessage = LocalizedStrings.UploadFileProgressView_FileUpload_Error_FailedToOpenFile_Format(FileFullPath);
