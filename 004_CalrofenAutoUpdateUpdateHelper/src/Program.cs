@@ -46,23 +46,23 @@ namespace Calrofen.AutoUpdate.UpdateHelper
       int exitCode = 0;
       switch (action)
 			{
-        case Program.ARG_REGISTER_TASK:
+        case ARG_REGISTER_TASK:
 				case "-r":
           exitCode = await RunRegisterTaskAction();
           break;
 
-        case Program.ARG_DELETE_TASKS:
+        case ARG_DELETE_TASKS:
         case "-d":
           exitCode = await RunDeleteTasksAction();
           break;
 
-        case Program.ARG_UPDATE_CHECK:
-        case Program.ARG_UPDATE_CHECK_ALTERNATIVE:
+        case ARG_UPDATE_CHECK:
+        case ARG_UPDATE_CHECK_ALTERNATIVE:
 				case "-c":
           exitCode = await RunUpdateAction();
           break;
 
-				case Program.ARG_VERSION:
+				case ARG_VERSION:
 				case "-v":
           exitCode = await RunVersionAction();
 					break;
@@ -88,11 +88,11 @@ namespace Calrofen.AutoUpdate.UpdateHelper
     {
       if (e.ExceptionObject is Exception exception)
       {
-        Program.Log.Error(exception, $"Unhandled exception in application: {exception.Message}. IsTerminating={e.IsTerminating}");
+        Log.Error(exception, $"Unhandled exception in application: {exception.Message}. IsTerminating={e.IsTerminating}");
       }
       else
       {
-        Program.Log.Error($"Unhandled exception in application. IsTerminating={e.IsTerminating}");
+        Log.Error($"Unhandled exception in application. IsTerminating={e.IsTerminating}");
       }
     }
 
@@ -153,7 +153,7 @@ namespace Calrofen.AutoUpdate.UpdateHelper
         var targetFilePath = Path.Combine(targetFolderPath, filename);
         DirectoryEx.EnsureDirectoryExists(targetFolderPath);
 
-        var result = await DownloadFile(Program.Client, updateInfo.DownloadUrl, targetFilePath, updateInfo.FileHashSha256);
+        var result = await DownloadFile(Client, updateInfo.DownloadUrl, targetFilePath, updateInfo.FileHashSha256);
         // A failed download still exits with 0; the failure appears only in the log.
         if (result != FileDownloadStatus.Success && result != FileDownloadStatus.SuccessFromCache)
         {
@@ -292,18 +292,16 @@ namespace Calrofen.AutoUpdate.UpdateHelper
         // A placeholder keeps task registration going when the account SID is unavailable.
         if (sid == null)
         {
-          Program.Log.Warn("Failed to get account SID value. Using null placeholder instead.");
+          Log.Warn("Failed to get account SID value. Using null placeholder instead.");
           sid = "(null SID)";
         }
 
         var command = new RegisterScheduledTaskCommand();
-        var result = await command.Execute(branding, user, sid);
-
-        return result;
+        return await command.Execute(branding, user, sid);
       }
       catch (Exception e)
       {
-        Program.Log.Error(e, "Failed to execute register-task command.");
+        Log.Error(e, "Failed to execute register-task command.");
         return Hresult.E_FAIL;
       }
     }
@@ -314,13 +312,11 @@ namespace Calrofen.AutoUpdate.UpdateHelper
       {
         var branding = new PelvaLining();
         var command = new DeleteScheduledTasksCommand();
-        var result = await command.Execute(branding);
-
-        return result;
+        return await command.Execute(branding);
       }
       catch (Exception e)
       {
-        Program.Log.Error(e, "Failed to execute delete-tasks command.");
+        Log.Error(e, "Failed to execute delete-tasks command.");
         return Hresult.E_FAIL;
       }
     }
@@ -404,7 +400,7 @@ namespace Calrofen.AutoUpdate.UpdateHelper
         // The pipe server starts before the service, so it is already listening when the service
         // connects. The same token also stops it after 25 minutes if the service never stops.
         var pipeServerTask = Task.Run(
-          async () => { return await RunPipeServer(pipeName, cts.Token); }, cts.Token);
+          () => RunPipeServer(pipeName, cts.Token), cts.Token);
 
 				Log.Info($"Running auto update using update service '{updateService.ServiceName}'.");
         
@@ -620,16 +616,16 @@ namespace Calrofen.AutoUpdate.UpdateHelper
         {
           var hashBytes = sha256algo.ComputeHash(stream);
           // SHA-256 yields 32 bytes, so the string has 64 hex characters.
-          int lastIndex = hashBytes.Length * 2;
-          int mark = 0;
-			    var chars = new char[lastIndex];
-			    for (int i = 0; i < lastIndex; i += 2)
+          int hexLength = hashBytes.Length * 2;
+          int byteIndex = 0;
+			    var chars = new char[hexLength];
+			    for (int i = 0; i < hexLength; i += 2)
 			    {
-				    var num = hashBytes[mark++];
+				    var hashByte = hashBytes[byteIndex++];
             // High nibble first; for example, byte 175 gives 175 / 16 = 10 → 'a' and 175 % 16 = 15
             // → 'f', so "af".
-            chars[i] = Program.GetHexValue(num / 16);
-				    chars[i + 1] = Program.GetHexValue(num % 16);
+            chars[i] = GetHexValue(hashByte / 16);
+				    chars[i + 1] = GetHexValue(hashByte % 16);
 			    }
 			    return new string(chars);
         }
@@ -643,9 +639,9 @@ namespace Calrofen.AutoUpdate.UpdateHelper
 		{
 			if (i < 10)
 			{
-				return (char)(i + 48);
+				return (char)('0' + i);
 			}
-			return (char)(i - 10 + 97);
+			return (char)('a' + i - 10);
 	  }
 
     private static async Task<int> RunVersionAction()
