@@ -18,8 +18,6 @@ namespace Calrofen.AutoUpdate.UpdateHelper
 
         public async Task<int> Execute(IBranding branding, string username, string accountSid)
         {
-            string targetUsername = username;
-
             // The SID keeps task names distinct per user within the shared product folder.
             string taskName = branding.ProductName + " Update - " + accountSid;
             string taskDescription = "Periodically checks for updates for " + branding.ProductName + " software.";
@@ -29,8 +27,8 @@ namespace Calrofen.AutoUpdate.UpdateHelper
             {
                 using (TaskService ts = new TaskService())
                 {
-                    TaskDefinition tasks = ts.NewTask();
-                    tasks.RegistrationInfo.Description = taskDescription;
+                    TaskDefinition taskDefinition = ts.NewTask();
+                    taskDefinition.RegistrationInfo.Description = taskDescription;
 
                     DateTime runTime = DateTime.Now.AddMinutes(3);
                     // Unspecified kind stores the start boundary as local wall-clock time without
@@ -40,7 +38,7 @@ namespace Calrofen.AutoUpdate.UpdateHelper
                     // Fires only for this user's logon, five minutes after it.
                     LogonTrigger loginTrigger = new LogonTrigger
                     {
-                        UserId = targetUsername,
+                        UserId = username,
                         Delay = TimeSpan.FromMinutes(5),
                         Enabled = true
                     };
@@ -57,26 +55,26 @@ namespace Calrofen.AutoUpdate.UpdateHelper
                         Enabled = true
                     };
 
-                    tasks.Triggers.Add(loginTrigger);
-                    tasks.Triggers.Add(dailyTrigger);
+                    taskDefinition.Triggers.Add(loginTrigger);
+                    taskDefinition.Triggers.Add(dailyTrigger);
 
                     // Create an action that will launch app when the trigger will fire
                     ExecAction action = new ExecAction(updateExe, "update-check", null);
-                    tasks.Actions.Add(action);
+                    taskDefinition.Actions.Add(action);
 
-                    tasks.Settings.ExecutionTimeLimit = TimeSpan.FromMinutes(60);
+                    taskDefinition.Settings.ExecutionTimeLimit = TimeSpan.FromMinutes(60);
                     // Runs missed while the machine was off start as soon as possible afterwards.
-                    tasks.Settings.StartWhenAvailable = true;
+                    taskDefinition.Settings.StartWhenAvailable = true;
 
-                    tasks.Settings.RunOnlyIfNetworkAvailable = true;
-                    tasks.Settings.StopIfGoingOnBatteries = false;
+                    taskDefinition.Settings.RunOnlyIfNetworkAvailable = true;
+                    taskDefinition.Settings.StopIfGoingOnBatteries = false;
 
-                    tasks.Settings.IdleSettings.StopOnIdleEnd = false;
-                    tasks.Settings.Enabled = true;
+                    taskDefinition.Settings.IdleSettings.StopOnIdleEnd = false;
+                    taskDefinition.Settings.Enabled = true;
 
                     Log?.Trace("Task details:");
                     Log?.Trace("  Task Name: " + taskName);
-                    Log?.Trace("  User: " + targetUsername);
+                    Log?.Trace("  User: " + username);
 
                     Log?.Info("Creating company folder named '" + branding.CompanyShortName + "'");
                     // False returns the existing folder instead of throwing when it already
@@ -118,16 +116,16 @@ namespace Calrofen.AutoUpdate.UpdateHelper
                     Log?.Info("Registering Auto Update in Task Scheduler...");
 
                     // Register the task in the common AutoUpdate folder
-                    productFolder.RegisterTaskDefinition(taskName, tasks, TaskCreation.CreateOrUpdate, targetUsername,
+                    productFolder.RegisterTaskDefinition(taskName, taskDefinition, TaskCreation.CreateOrUpdate, username,
                         null, TaskLogonType.InteractiveToken, null);
 
                     Log?.Info("Task was successfully registered.");
-                    return await Task.FromResult(Interop.Hresult.S_OK);
+                    return await Task.FromResult(Hresult.S_OK);
                 }
             }
             catch (Exception ex)
             {
-                Log?.Error(ex, $"Failed to register Auto Update task for user '{targetUsername}'.");
+                Log?.Error(ex, $"Failed to register Auto Update task for user '{username}'.");
                 // Any failure, even after deletions, yields E_FAIL; deleted tasks are not
                 // restored.
                 return Hresult.E_FAIL;
