@@ -92,12 +92,12 @@ namespace Calrofen.AutoUpdate.UpdateHelper.Configuration
         /// </summary>
         private static Uri TryParseUrl(string key, string value)
         {
-            Uri version;
-            if (!Uri.TryCreate(value, UriKind.Absolute, out version))
+            Uri url;
+            if (!Uri.TryCreate(value, UriKind.Absolute, out url))
             {
                 Log.Error("Failed to parse key '" + key + "' as Uri value. Input value: '" + value + "'");
             }
-            return version;
+            return url;
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using Calrofen.AutoUpdate.Branding;
 using Calrofen.AutoUpdate.Configuration;
 
 using NLog;
-using Trace = System.Diagnostics.Trace;
 
 namespace Calrofen.AutoUpdate.UpdateHelper.Configuration
 {
@@ -54,8 +53,8 @@ namespace Calrofen.AutoUpdate.UpdateHelper.Configuration
                 }
                 // Read from "AutoUpdate" and stored as AgentGrpcPort below; 0 means absent or
                 // unreadable.
-                int auto = RegistryHelpers.GetValueAsInt32(publicConfigKey, "AutoUpdate", defaultValue: 0);
-                if (auto == 0)
+                int agentGrpcPort = RegistryHelpers.GetValueAsInt32(publicConfigKey, "AutoUpdate", defaultValue: 0);
+                if (agentGrpcPort == 0)
                 {
                     Log.Warn("Agent configuration value 'AutoUpdate' does not exists. UpdateHelper application will not notify Agent about update progress.");
                 }
@@ -75,7 +74,7 @@ namespace Calrofen.AutoUpdate.UpdateHelper.Configuration
                     InstallType = registryPaths.InstallType,
                     RegistryPath = registryPaths.PublicConfigurationPath,
                     AgentAppDataFolder = privateFolder,
-                    AgentGrpcPort = auto
+                    AgentGrpcPort = agentGrpcPort
                 };
             }
         }
@@ -96,10 +95,10 @@ namespace Calrofen.AutoUpdate.UpdateHelper.Configuration
                         return null;
                     }
                     // DebugInstallType, when non-empty, overrides InstallType.
-                    string installType = (string)configKey?.GetValue("DebugInstallType");
+                    string installType = (string)configKey.GetValue("DebugInstallType");
                     if (string.IsNullOrEmpty(installType))
                     {
-                        installType = (string)configKey?.GetValue("InstallType");
+                        installType = (string)configKey.GetValue("InstallType");
                     }
 
                     return new AgentConfigurationRegistryPaths
