@@ -31,7 +31,7 @@ namespace Calrofen.OutlookPlugin
         public string ProductName
         {
             get; private set;
-        } = "Obvenia Workplace Outlook Plugin";
+        } = DefaultProductName;
 
         /// <summary>
         /// Chooses the desktop agent registry path: desktop by default, and the VFS path only when
@@ -68,13 +68,13 @@ namespace Calrofen.OutlookPlugin
                             {
                                 // Folders is expected as a multi-string value; any other type
                                 // throws here and the catch keeps the desktop path.
-                                var shellFolders_FoldersArray = (string[])foldersValue;
+                                var folders = (string[])foldersValue;
 
                                 // Only the first folder is checked; an empty array or a missing
                                 // directory selects the desktop path, overriding the machine-key
                                 // result.
-                                if (shellFolders_FoldersArray != null && shellFolders_FoldersArray.Length > 0
-                                    && Directory.Exists(shellFolders_FoldersArray[0]))
+                                if (folders != null && folders.Length > 0
+                                    && Directory.Exists(folders[0]))
                                 {
                                     configurationRegPath = WORKPLACE_VFS_REGISTRY_PATH;
                                 }
@@ -144,8 +144,8 @@ namespace Calrofen.OutlookPlugin
 
                 // Side effect: a non-live install type also changes ServerAddress and ProductName
                 // on this instance, and a later "live" call does not reset them.
-                ServerAddress = $"{installType}.workplace.example";
-                ProductName = $"Obvenia Workplace Outlook Plugin {installType}";
+                ServerAddress = $"{installType}.{DefaultServerAddress}";
+                ProductName = $"{DefaultProductName} {installType}";
             }
 
             string clientHostNameKeyPath = string.Format(CultureInfo.InvariantCulture, AgentHostNameFormat, agentHostName);
