@@ -604,9 +604,9 @@ public class PublicShareOptionViewModel : BaseViewModel
 			// Adding one day lets the link last through the whole chosen day. Example: choosing
 			// the 10th at 00:00 local expires at the 11th 00:00 local, converted to UTC, minus the
 			// current time in milliseconds.
-			DateTime customCustomDurationDateTime = CustomDurationDateTime.Value.AddDays(1);
-			customCustomDurationDateTime = customCustomDurationDateTime.ToUniversalTime();
-			TimeSpan elapsedTime = customCustomDurationDateTime.Subtract(DateTime.UtcNow);
+			DateTime expirationDateTime = CustomDurationDateTime.Value.AddDays(1);
+			expirationDateTime = expirationDateTime.ToUniversalTime();
+			TimeSpan elapsedTime = expirationDateTime.Subtract(DateTime.UtcNow);
 
 			if (elapsedTime.TotalMilliseconds < 0)
 			{
