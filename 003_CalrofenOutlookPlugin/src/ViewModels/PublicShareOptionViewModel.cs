@@ -606,14 +606,14 @@ public class PublicShareOptionViewModel : BaseViewModel
 			// current time in milliseconds.
 			DateTime expirationDateTime = CustomDurationDateTime.Value.AddDays(1);
 			expirationDateTime = expirationDateTime.ToUniversalTime();
-			TimeSpan elapsedTime = expirationDateTime.Subtract(DateTime.UtcNow);
+			TimeSpan remainingTime = expirationDateTime.Subtract(DateTime.UtcNow);
 
-			if (elapsedTime.TotalMilliseconds < 0)
+			if (remainingTime.TotalMilliseconds < 0)
 			{
 				return PublicLinkParameters.DurationTimeUnlimitedValue;
 			}
 
-			return Convert.ToInt64(elapsedTime.TotalMilliseconds);
+			return Convert.ToInt64(remainingTime.TotalMilliseconds);
 		}
 
 		return SelectedDurationTime.DurationInMilliseconds;
