@@ -772,10 +772,10 @@ public class PublicShareOptionViewModel : BaseViewModel
 			{
 				// Each flag is set from the stored number 0-3; a number outside that range clears
 				// all four and leaves ShareOption unchanged.
-				PublicShareOptionsViewOnly = publicShareOption == 0;
-				PublicShareOptionsDownloadOnly = publicShareOption == 1;
-				PublicShareOptionsViewDownload = publicShareOption == 2;
-				PublicShareOptionsViewDownloadEdit = publicShareOption == 3;
+				PublicShareOptionsViewOnly = publicShareOption == (int)PublicShareOption.ViewOnly;
+				PublicShareOptionsDownloadOnly = publicShareOption == (int)PublicShareOption.Download;
+				PublicShareOptionsViewDownload = publicShareOption == (int)PublicShareOption.ViewDownload;
+				PublicShareOptionsViewDownloadEdit = publicShareOption == (int)PublicShareOption.EditDownloadUpload;
 			}
 		}
 
