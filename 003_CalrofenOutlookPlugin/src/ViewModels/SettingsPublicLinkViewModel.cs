@@ -700,12 +700,12 @@ namespace Calrofen.OutlookPlugin.ViewModels
         {
             // Config is resolved on every load, which also arms SaveSettings.
             Config = Caliburn.Micro.IoC.Get<OutlookPluginConfiguration>();
-            string isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsAutoUploadEnabled");
+            string settingValue = Config.GetConfigurationValue("IsAutoUploadEnabled");
             long durationInMilliseconds;
 
             // Unparsable or unknown numbers leave the current selection unchanged.
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false &&
-                int.TryParse(isAutomaticAttachmentUploadAllowedResult, out int rawValue))
+            if (string.IsNullOrWhiteSpace(settingValue) == false &&
+                int.TryParse(settingValue, out int rawValue))
             {
                 foreach (var featureOption in AutomaticUploadOptions)
                 {
@@ -718,84 +718,84 @@ namespace Calrofen.OutlookPlugin.ViewModels
             }
 
             // load unlimited number of downloads
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsAutoExpireAccessCountAllowed");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("IsAutoExpireAccessCountAllowed");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
                 // Any stored text other than "0" counts as true, not only "1".
-                IsAutoExpireAccessCountAllowed = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsAutoExpireAccessCountAllowed = settingValue == "0" ? false : true;
             }
 
             // load unlimited duration time
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsAutoExpireDateAllowed");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("IsAutoExpireDateAllowed");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                IsAutoExpireDateAllowed = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsAutoExpireDateAllowed = settingValue == "0" ? false : true;
             }
 
             //Load IsDirectLink
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsDirectLink");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("IsDirectLink");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                IsDirectLink = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsDirectLink = settingValue == "0" ? false : true;
             }
             //Load IsDownloadEnabled
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsDownloadEnabled");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("IsDownloadEnabled");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                IsDownloadEnabled = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsDownloadEnabled = settingValue == "0" ? false : true;
             }
             //Load DownloadModeOriginal
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("DownloadModeOriginal");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("DownloadModeOriginal");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                DownloadModeOriginal = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                DownloadModeOriginal = settingValue == "0" ? false : true;
             }
             //Load DownloadModePdf
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("DownloadModePdf");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("DownloadModePdf");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                DownloadModePdf = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                DownloadModePdf = settingValue == "0" ? false : true;
             }
             //Load IsStandardLink
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsStandardLink");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("IsStandardLink");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                IsStandardLink = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsStandardLink = settingValue == "0" ? false : true;
             }
             //Load PublicShareOption
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("PublicShareOption");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false &&
-                int.TryParse(isAutomaticAttachmentUploadAllowedResult, out int publicShareOption))
+            settingValue = Config.GetConfigurationValue("PublicShareOption");
+            if (string.IsNullOrWhiteSpace(settingValue) == false &&
+                int.TryParse(settingValue, out int publicShareOption))
             {
                 // The stored integer is cast directly to the enum.
                 shareOption = (PublicShareOption) publicShareOption;
             }
             
             //Load AccessCount
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("AccessCount");
+            settingValue = Config.GetConfigurationValue("AccessCount");
             // The count is parsed as long and written back with ToString, so text such as "007"
             // becomes "7". Values beyond Int32 still load but then fail AccessCountIsValid.
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false && long.TryParse(isAutomaticAttachmentUploadAllowedResult, out long accessCount))
+            if (string.IsNullOrWhiteSpace(settingValue) == false && long.TryParse(settingValue, out long accessCount))
             {
                 AccessCount = accessCount.ToString();
             }
 
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("PdfVersion");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("PdfVersion");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                IsPdfDocument = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsPdfDocument = settingValue == "0" ? false : true;
             }
 
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsEmailValidationEnabled");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("IsEmailValidationEnabled");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                IsEmailValidationEnabled = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsEmailValidationEnabled = settingValue == "0" ? false : true;
             }
 
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("IsWatermarkApplied");
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false)
+            settingValue = Config.GetConfigurationValue("IsWatermarkApplied");
+            if (string.IsNullOrWhiteSpace(settingValue) == false)
             {
-                IsWatermarkApplied = isAutomaticAttachmentUploadAllowedResult == "0" ? false : true;
+                IsWatermarkApplied = settingValue == "0" ? false : true;
             }
             
             // This runs after AccessCount is loaded, so an enabled flag without a usable count is
@@ -805,13 +805,13 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 IsAutoExpireAccessCountAllowed = false;
             }
 
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("DurationTime");
+            settingValue = Config.GetConfigurationValue("DurationTime");
             // Reset before the lookup, so a missing, unparsable or unmatched stored duration falls
             // back to one month instead of keeping the previous selection.
             SelectedDurationTime = OneMonthDuration;
 
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false &&
-                long.TryParse(isAutomaticAttachmentUploadAllowedResult, out durationInMilliseconds))
+            if (string.IsNullOrWhiteSpace(settingValue) == false &&
+                long.TryParse(settingValue, out durationInMilliseconds))
             {
                 foreach (PublicLinkDurationModel duration in Durations)
                 {
@@ -823,11 +823,11 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 }
             }
 
-            isAutomaticAttachmentUploadAllowedResult = Config.GetConfigurationValue("FileUploadLimit");
+            settingValue = Config.GetConfigurationValue("FileUploadLimit");
             // Only whole numbers are read back. Assigning a value also switches
             // IsFileUploadLimitEnabled on. An absent or unparsable value leaves both the limit and
             // its flag as they are.
-            if (string.IsNullOrWhiteSpace(isAutomaticAttachmentUploadAllowedResult) == false && int.TryParse(isAutomaticAttachmentUploadAllowedResult, out int fileUploadLimit))
+            if (string.IsNullOrWhiteSpace(settingValue) == false && int.TryParse(settingValue, out int fileUploadLimit))
             {
                 FileUploadLimit = fileUploadLimit;
             }
