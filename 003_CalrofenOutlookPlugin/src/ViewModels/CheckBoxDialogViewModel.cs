@@ -475,9 +475,9 @@ namespace Calrofen.OutlookPlugin.ViewModels
             {
                 // With the access-count limit enabled, Yes is allowed only for a positive integer
                 // count. With the limit off, any text is accepted.
-                var areToggleButtonsValid = IsAutoExpireAccessCountAllowed && AccessCountIsValid ();
+                var isAccessCountValid = IsAutoExpireAccessCountAllowed && AccessCountIsValid ();
 
-                return !IsAutoExpireAccessCountAllowed || areToggleButtonsValid;
+                return !IsAutoExpireAccessCountAllowed || isAccessCountValid;
             }
         }
 
