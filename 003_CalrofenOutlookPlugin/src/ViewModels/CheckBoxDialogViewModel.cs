@@ -557,7 +557,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             }
 
 
-            var result = new PublicLinkParameters
+            return new PublicLinkParameters
                          {
                              Password = password,
                              DownloadMode = downloadMode,
@@ -566,8 +566,6 @@ namespace Calrofen.OutlookPlugin.ViewModels
                              DurationTime = durationTime,
                              AccessCount = accessCount
                          };
-
-            return result;
         }
 
         public override string ValidateProperty(string name)
