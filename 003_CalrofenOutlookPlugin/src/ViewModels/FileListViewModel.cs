@@ -52,7 +52,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             CancellationToken = new CancellationTokenSource();
             clientApi = new CalrofenClientApiService(LocalizedStrings, CancellationToken);
 
-            var collectionView = (CollectionView)CollectionViewSource.GetDefaultView(FileList);
+            var collectionView = CollectionViewSource.GetDefaultView(FileList);
             // IsNotFolder ascending puts false first, so folders are listed before files. Name,
             // date and size break ties in that order.
             collectionView.SortDescriptions.Add(new SortDescription("FileInfo.IsNotFolder", ListSortDirection.Ascending));
@@ -201,7 +201,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 NotifyOfPropertyChange(() => FilterString);
             }
         }
-        public ICollectionView FileListCollectionView => (CollectionView)CollectionViewSource.GetDefaultView(FileList);
+        public ICollectionView FileListCollectionView => CollectionViewSource.GetDefaultView(FileList);
 
         public string GetBreadCrumbSeparatorIcon => BrandingImages.GetBreadCrumbSeparatorIcon();
 
@@ -606,7 +606,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
 
         private void SetCollectionViewFilter()
         {
-            var view = (CollectionView)CollectionViewSource.GetDefaultView(FileList);
+            var view = CollectionViewSource.GetDefaultView(FileList);
             view.Filter = Filter;
         }
 
