@@ -699,7 +699,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
         private void LoadSettings()
         {
             // Config is resolved on every load, which also arms SaveSettings.
-            Config = Caliburn.Micro.IoC.Get<OutlookPluginConfiguration>();
+            Config = IoC.Get<OutlookPluginConfiguration>();
             string settingValue = Config.GetConfigurationValue("IsAutoUploadEnabled");
             long durationInMilliseconds;
 
