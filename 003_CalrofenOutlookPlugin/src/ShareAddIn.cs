@@ -74,7 +74,7 @@ namespace Calrofen.OutlookPlugin
   [Guid("75D8ADDA-46F2-476C-915A-4F62B690CA2D")]
   public class ShareAddIn : OutlookAddInBase
   {
-    private static readonly string BreakLineConstant11 = char.ConvertFromUtf32(11);
+    private static readonly string VerticalTab = char.ConvertFromUtf32(11);
 
     /// <summary>
     /// The error code for unspecified Windows error -2147467259
@@ -1048,7 +1048,7 @@ namespace Calrofen.OutlookPlugin
             wordApplication.Selection.SetRange(icon.Range.End, icon.Range.End);
             NetOffice.WordApi.Hyperlink hyperlink = document.Hyperlinks.Add(wordApplication.Selection.Range, fileLink, null, null, fileName);
             wordApplication.Selection.SetRange(hyperlink.Range.End, hyperlink.Range.End);
-            wordApplication.Selection.TypeText(BreakLineConstant11);
+            wordApplication.Selection.TypeText(VerticalTab);
           }
           finally
           {
