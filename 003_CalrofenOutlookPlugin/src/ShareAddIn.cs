@@ -93,7 +93,7 @@ namespace Calrofen.OutlookPlugin
     ///   Gets a value indicating whether the root dependency injection container is initialized.
     ///   If initialization failed, then we cannot mark client as initialized.
     /// </summary>
-    public bool Initilized { get; set; }
+    public bool Initialized { get; set; }
 
     /// <summary>
     ///   Brand container used by the plugin.
@@ -613,7 +613,7 @@ namespace Calrofen.OutlookPlugin
     /// </summary>
     public override string GetCustomUI(string ribbonId)
     {
-      if (Initilized == false)
+      if (Initialized == false)
       {
         return null;
       }
@@ -1185,7 +1185,7 @@ namespace Calrofen.OutlookPlugin
       Log.Info("Outlook Plugin connected to Microsoft Outlook. ConnectMode={0}", connectMode);
 
       // The order matters: inspectors and explorers are hooked first, then branding, then the
-      // bootstrapper, then the load check. Initilized is set only at the end of the try, so any
+      // bootstrapper, then the load check. Initialized is set only at the end of the try, so any
       // failure or denied load leaves the ribbon empty.
       Application outlookApp = new Application(null, application);
       outlookApp.QuitEvent += ApplicationQuitHandler;
@@ -1264,7 +1264,7 @@ namespace Calrofen.OutlookPlugin
         // every start.
         credentialStore.DeleteCredentials(Branding.ProductName);
         credentialStore.DeleteCredentials("Norroro Workplace Outlook Plugin");
-        Initilized = true;
+        Initialized = true;
       }
       catch (Exception ex)
       {
@@ -1527,7 +1527,7 @@ namespace Calrofen.OutlookPlugin
 
     /// <summary>
     /// Decides whether this copy of the plugin should run, based on where it was loaded from and
-    /// which desktop agent the branding points to. If it returns false, Initilized stays false, so
+    /// which desktop agent the branding points to. If it returns false, Initialized stays false, so
     /// GetCustomUI supplies no ribbon and background login and the resiliency check never start.
     /// </summary>
     private bool ShouldLoadPlugin_IdentifyByRunningAgent()
