@@ -374,11 +374,11 @@ namespace Calrofen.OutlookPlugin
         // The send event is synchronous, so .Result blocks here until the progress dialog closes.
         // Cancel has to be decided before this handler returns. Any result other than true,
         // including null, cancels the send.
-        bool? dialogResult2 = windowManager.ShowDialogAsync(autoUploadViewModel, null, windowsSettings.ToDictionary()).Result;
+        bool? progressDialogResult = windowManager.ShowDialogAsync(autoUploadViewModel, null, windowsSettings.ToDictionary()).Result;
 
         // The send is cancelled when the progress dialog does not confirm success, so the message
         // is never sent with its attachments only partly converted to links.
-        if (dialogResult2 != true)
+        if (progressDialogResult != true)
         {
           cancel = true;
           return;
