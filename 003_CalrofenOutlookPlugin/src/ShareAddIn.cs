@@ -1565,11 +1565,11 @@ namespace Calrofen.OutlookPlugin
           // The CC plugin loads only when no DA agent is installed, or when the installed DA
           // plugin is new enough to apply its own load check. Otherwise both plugins would load
           // and the ribbon would be duplicated.
-          bool runsWithInteligentPlugin;
-          bool hasDAAgentInstalled = IsDAAgentInstalled(out runsWithInteligentPlugin);
+          bool runsWithIntelligentPlugin;
+          bool hasDAAgentInstalled = IsDAAgentInstalled(out runsWithIntelligentPlugin);
           if (hasDAAgentInstalled)
           {
-            if (runsWithInteligentPlugin)
+            if (runsWithIntelligentPlugin)
             {
               Log.Trace("Identified DA agent installed with plugin supporting loading conditions => Loading is Allowed - DA plugin will not be loaded");
               Log.Trace("--------------------------------");
@@ -1606,9 +1606,9 @@ namespace Calrofen.OutlookPlugin
     /// The out flag is set true only when the DA folder's OutlookPlugin.dll reports a version at or
     /// above the threshold; every other path leaves it false.
     /// </summary>
-    private bool IsDAAgentInstalled(out bool runsWithInteligentPlugin)
+    private bool IsDAAgentInstalled(out bool runsWithIntelligentPlugin)
     {
-      runsWithInteligentPlugin = false;
+      runsWithIntelligentPlugin = false;
 
       bool isDAInstalled = false;
       Log.Trace("--------------------------------");
@@ -1639,12 +1639,12 @@ namespace Calrofen.OutlookPlugin
                   Log.Trace("Checking version of plugins - Retrieved metadata of the plugin ");
                   if (int.Parse(fileVersion.FileVersion.Replace(".", "")) >= 140131)
                   {
-                    runsWithInteligentPlugin = true;
+                    runsWithIntelligentPlugin = true;
                     Log.Trace("Checking version of DA plugins - Plugin version " + fileVersion.FileVersion + " - with loading condition ");
                   }
                   else
                   {
-                    runsWithInteligentPlugin = false;
+                    runsWithIntelligentPlugin = false;
                     Log.Trace("Checking version of DA plugins - Old plugin version " + fileVersion.FileVersion + " - no loading condition ");
                   }
                 }
