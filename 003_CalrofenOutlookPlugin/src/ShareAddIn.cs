@@ -1116,7 +1116,7 @@ namespace Calrofen.OutlookPlugin
     }
     #endregion
 
-    private static CultureInfo GetCultureNameForPlugin(int languageId)
+    private static CultureInfo GetCultureForPlugin(int languageId)
     {
       CultureInfo culture = CultureInfo.CurrentUICulture;
       Log.Trace("Current UI culture is {0}.", culture.Name);
@@ -1213,7 +1213,7 @@ namespace Calrofen.OutlookPlugin
 
       var lcid = outlookApp.LanguageSettings.LanguageID(MsoAppLanguageID.msoLanguageIDUI);
       Log.Info("Microsoft Outlook Plugin is running using language LCID={0}.", lcid);
-      CultureInfo culture = GetCultureNameForPlugin(lcid);
+      CultureInfo culture = GetCultureForPlugin(lcid);
 
       // This assembly must be loaded before we initialize bootstrapper,
       // because types are inherited there within this assembly.
