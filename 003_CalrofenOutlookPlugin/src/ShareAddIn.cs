@@ -1637,7 +1637,7 @@ namespace Calrofen.OutlookPlugin
                 if (fileVersion != null)
                 {
                   Log.Trace("Checking version of plugins - Retrieved metadata of the plugin ");
-                  if (int.Parse(fileVersion.FileVersion.Replace(".", "")) >= 140131)
+                  if (int.Parse(fileVersion.FileVersion.Replace(".", "")) >= Constants.FirstVersionOfPluginWithLoadingCondition)
                   {
                     runsWithIntelligentPlugin = true;
                     Log.Trace("Checking version of DA plugins - Plugin version " + fileVersion.FileVersion + " - with loading condition ");
