@@ -1149,7 +1149,7 @@ namespace Calrofen.OutlookPlugin
         return;
       }
 
-      string logFilePath = Path.Combine(assemblyPath, "NLog.config");
+      string logFilePath = Path.Combine(assemblyPath, Constants.NLogConfigFilename);
 
       if (File.Exists(logFilePath) == false)
       {
@@ -1167,7 +1167,7 @@ namespace Calrofen.OutlookPlugin
 
     private static void LogTraceFallback(string message, params object[] args)
     {
-      System.Diagnostics.Trace.WriteLine(string.Format(message, args), "Outlook Plugin");
+      System.Diagnostics.Trace.WriteLine(string.Format(message, args), Constants.OutlookPluginTraceCategoryName);
     }
 
     private void OnDisconnectionHandler(ext_DisconnectMode removeMode, ref Array custom)
