@@ -70,13 +70,13 @@ namespace Calrofen.OutlookPlugin
             // CreateSubKey opens the key or creates it if absent, so registering twice overwrites
             // the same values instead of failing.
             using (var rootKey = registry.CurrentUser.CreateSubKey(Constants.OutlookAddInsRegistryKey))
-            using (var all = rootKey.CreateSubKey(programId))
+            using (var addInKey = rootKey.CreateSubKey(programId))
             {
-                all.SetValue("FriendlyName", attribAddinRegister.Name);
-                all.SetValue("Description", attribAddinRegister.Description);
+                addInKey.SetValue("FriendlyName", attribAddinRegister.Name);
+                addInKey.SetValue("Description", attribAddinRegister.Description);
                 // LoadBehavior is stored as a DWORD; Outlook reads this value type, and a string
                 // value would not be understood.
-                all.SetValue("LoadBehavior", attribAddinRegister.LoadBehavior, RegistryValueKind.DWord);
+                addInKey.SetValue("LoadBehavior", attribAddinRegister.LoadBehavior, RegistryValueKind.DWord);
             }
         }
 
