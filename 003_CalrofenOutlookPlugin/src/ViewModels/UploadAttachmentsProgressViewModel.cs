@@ -416,7 +416,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             try
             {
                 this.UploadProgressText = FormatPercent(0);
-                fileTemporaryPath = this.SaveEmailToTemp(attachment);
+                fileTemporaryPath = this.SaveAttachmentToTemp(attachment);
                 using (var fileStream = File.OpenRead(fileTemporaryPath))
                 {
                     Log.Trace(string.Format(@"Starting attachment upload. Filename={0}, FileTemporaryPath={1}, Size={2} ({3} bytes), default Outlook Attachments folder", fileName, fileTemporaryPath, fileStream.Length.ToReadableBytesStringInvariant(), fileStream.Length));
@@ -483,7 +483,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             return uploadedFileInfo;
         }
 
-        private string SaveEmailToTemp(IAttachment attachment)
+        private string SaveAttachmentToTemp(IAttachment attachment)
         {
             // GetTempFileName creates an empty file, and SaveAsFile then writes the attachment
             // into that path.
