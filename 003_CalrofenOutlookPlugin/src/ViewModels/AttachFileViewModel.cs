@@ -276,8 +276,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
                     webclient.OnError((message, ex) =>
                     {
                         Log.Error(ex, "Failed to create public link.");
-                        ClientApiException ucex = ex as ClientApiException;
-                        ErrorMessage = ucex != null ? ucex.GetUserFriendlyMessage(LocalizedStrings) : message;
+                        ClientApiException apiException = ex as ClientApiException;
+                        ErrorMessage = apiException != null ? apiException.GetUserFriendlyMessage(LocalizedStrings) : message;
                         MessageBox.Show(LocalizedStrings.PublicLinkSettingsView_ErrorMessage_Description_Format(ErrorMessage), LocalizedStrings.PublicLinkSettingsView_ErrorMessage_Title);
                     });
                     webclient.OnProgress(message =>
