@@ -92,8 +92,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
                     return false;
                 }
                 // ViewOnly files may be linked but not downloaded as attachments.
-                bool hasPermission = SelectedFileInfo.Permissions != null && SelectedFileInfo.Permissions.Equals(FilePermissions.ViewOnly);
-                return !SelectedFileInfo.IsFolder && !hasPermission;
+                bool isViewOnly = SelectedFileInfo.Permissions != null && SelectedFileInfo.Permissions.Equals(FilePermissions.ViewOnly);
+                return !SelectedFileInfo.IsFolder && !isViewOnly;
             }
         }
 
