@@ -345,9 +345,8 @@ namespace Calrofen.OutlookPlugin.ViewModels
             var supportInfoCache = IoC.Get<SupportInfoCache>();
             // ConfigureAwait(false) lets the setters below run off the UI thread; the property
             // notifications then come from that thread.
-            var partnerSupportInfo = await supportInfoCache.GetSupportInfoAsync().ConfigureAwait(false);
+            PartnerSupportInfo = await supportInfoCache.GetSupportInfoAsync().ConfigureAwait(false);
 
-            PartnerSupportInfo = partnerSupportInfo;
             // Contact is enabled only when a partner mail address is known, since the contact
             // request targets that mail.
             IsUserAuthenticated = PartnerSupportInfo != null && !string.IsNullOrWhiteSpace(PartnerSupportInfo.SupportPartnerEmail);
