@@ -526,8 +526,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             if (this.PublicLinkParameters == null)
             {
                 var createPublicLinkViewModel = IoC.Get<SettingsPublicLinkViewModel>();
-                var parameters = createPublicLinkViewModel.GetEnableLinkParameters();
-                this.PublicLinkParameters = parameters;
+                this.PublicLinkParameters = createPublicLinkViewModel.GetEnableLinkParameters();
             }
 
             // attachmentIndex is 1-based to match the "n / count" text shown in the progress
