@@ -132,7 +132,7 @@ namespace Calrofen.OutlookPlugin.Integration
 
             } while (loginResult.ResultCode == CalrofenClientApi.LoginRedirectErrorCode);
 
-            LogCapabilities(loginResult);
+            ApplyCapabilities(loginResult);
             // The server's notice, or the failure code, of this login for the dialogs that need a session.
             IoC.Get<SharedData>().LoginNotificationMessage = new LoginNotificationMessage
                 { Url = loginResult.Url, Message = loginResult.NotificationMessage, ErrorCode = loginResult.ResultCode };
@@ -146,7 +146,7 @@ namespace Calrofen.OutlookPlugin.Integration
         /// the flag is forced off whatever the server says. Otherwise it is on only when the
         /// capability is exactly "y".
         /// </summary>
-        private void LogCapabilities(LoginResult result)
+        private void ApplyCapabilities(LoginResult result)
         {
             var data = IoC.Get<SharedData>();
             if (result != null)
