@@ -101,8 +101,7 @@ namespace Calrofen.OutlookPlugin.Integration
             // address that login ended on after any redirects.
             var client = new CalrofenClientApi(credentials.ServerName) {BaseUrl = session.ServerAddress, SessionId = session.SessionId};
             
-            var info = await client.GetOutlookSupportInfoAsync(session.UserId.ToString(), cancellationToken).ConfigureAwait(false);
-            return info;
+            return await client.GetOutlookSupportInfoAsync(session.UserId.ToString(), cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
