@@ -107,8 +107,7 @@ namespace Calrofen.OutlookPlugin.Integration
             }
 
             Log.Trace("Caching outlook support info properties.");
-            var info = await CreateClientApi(session).GetOutlookSupportInfoAsync(session.UserId.ToString(), System.Threading.CancellationToken.None).ConfigureAwait(false);
-            return info;
+            return await CreateClientApi(session).GetOutlookSupportInfoAsync(session.UserId.ToString(), System.Threading.CancellationToken.None).ConfigureAwait(false);
         }
 
         private Task SetLastKnownSupportInfoAsync()
@@ -127,7 +126,7 @@ namespace Calrofen.OutlookPlugin.Integration
             SupportInfo info = null;
             try
             {
-                info = (await GetOnlineSupportInfoAsync(session).ConfigureAwait(false));
+                info = await GetOnlineSupportInfoAsync(session).ConfigureAwait(false);
             }
             catch (TaskCanceledException)
             {
