@@ -179,8 +179,7 @@ namespace Calrofen.OutlookPlugin.Integration
             if (unmanagedCreatedBlobPointer != IntPtr.Zero)
             {
                 // size in bytes but we need chars so need to divide by 2
-                var password = Marshal.PtrToStringUni(unmanagedCreatedBlobPointer, (int)credential.CredentialBlobSize / 2);
-                return password;
+                return Marshal.PtrToStringUni(unmanagedCreatedBlobPointer, (int)credential.CredentialBlobSize / 2);
             }
             return null;
         }
@@ -192,8 +191,7 @@ namespace Calrofen.OutlookPlugin.Integration
             if (unmanagedAttributeValuePointer != IntPtr.Zero)
             {
                 // size in bytes but we need chars so need to divide by 2
-                var value = Marshal.PtrToStringUni(unmanagedAttributeValuePointer, (int)attribute.ValueSize / 2);
-                return value;
+                return Marshal.PtrToStringUni(unmanagedAttributeValuePointer, (int)attribute.ValueSize / 2);
             }
             return null;
         }
