@@ -303,7 +303,6 @@ namespace Calrofen.OutlookPlugin.Integration
         /// </summary>
         private string GetInstallType(IRegistryKey registryKey)
         {
-            var result = default(string);
             using (IRegistryKey desktopAgentConfigurationKey = registryKey.OpenSubKey(agentConfigurationKeyName))
             {
                 if (desktopAgentConfigurationKey == null)
@@ -312,10 +311,8 @@ namespace Calrofen.OutlookPlugin.Integration
                     return null;
                 }
 
-                result = (string)desktopAgentConfigurationKey.GetValue(InstallTypeValueName);
+                return (string)desktopAgentConfigurationKey.GetValue(InstallTypeValueName);
             }
-
-            return result;
         }
 
         private string ResolveAgentSettingsKey(string keyName)
