@@ -105,18 +105,18 @@ namespace Calrofen.OutlookPlugin.Integration
         /// </summary>
         public IEnumerable<FileListItemViewModel> Get(long parentFileId)
         {
-            IEnumerable<FileListItemViewModel> aux;
-            fileCache.TryGetValue(parentFileId, out aux);
+            IEnumerable<FileListItemViewModel> content;
+            fileCache.TryGetValue(parentFileId, out content);
 
-            return aux;
+            return content;
         }
 
         public FileListItemViewModel GetSelectedItem(string viewModelName)
         {
-            object aux;
-            settingCache.TryGetValue(viewModelName, out aux);
+            object selectedItem;
+            settingCache.TryGetValue(viewModelName, out selectedItem);
 
-            return aux as FileListItemViewModel;
+            return selectedItem as FileListItemViewModel;
         }
 
         /// <summary>
@@ -126,12 +126,12 @@ namespace Calrofen.OutlookPlugin.Integration
         internal bool IsEmptyFileCache()
         {
             var empty = true;
-            foreach (var key in fileCache)
+            foreach (var entry in fileCache)
             {
-                IEnumerable<FileListItemViewModel> aux = null;
-                fileCache.TryGetValue(key.Key, out aux);
+                IEnumerable<FileListItemViewModel> content = null;
+                fileCache.TryGetValue(entry.Key, out content);
 
-                empty &= aux == null;
+                empty &= content == null;
             }
 
             return empty;
