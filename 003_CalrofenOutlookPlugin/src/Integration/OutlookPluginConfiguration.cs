@@ -120,7 +120,7 @@ namespace Calrofen.OutlookPlugin.Integration
             IRegistryKey productRegistryPath = null;
             try
             {
-                productRegistryPath = GetProductRegistryPath(ProductRegistryPath);
+                productRegistryPath = GetProductRegistryKey(ProductRegistryPath);
 
                 using (IRegistryKey registryKey = productRegistryPath.CreateSubKey(ConfigurationKeyName))
                 {
@@ -157,7 +157,7 @@ namespace Calrofen.OutlookPlugin.Integration
             object result = null;
             try
             {
-                productRegistryPath = GetProductRegistryPath(ProductRegistryPath);
+                productRegistryPath = GetProductRegistryKey(ProductRegistryPath);
 
                 using (IRegistryKey registryKey = productRegistryPath.CreateSubKey(ConfigurationKeyName))
                 {
@@ -192,7 +192,7 @@ namespace Calrofen.OutlookPlugin.Integration
             IRegistryKey productRegistryPath = null;
             try
             {
-                productRegistryPath = GetProductRegistryPath(ProductRegistryPath);
+                productRegistryPath = GetProductRegistryKey(ProductRegistryPath);
 
                 using (IRegistryKey registryKey = productRegistryPath.CreateSubKey(ConfigurationKeyName))
                 {
@@ -295,7 +295,7 @@ namespace Calrofen.OutlookPlugin.Integration
             }
         }
 
-        private IRegistryKey GetProductRegistryPath(string productRegistryPath)
+        private IRegistryKey GetProductRegistryKey(string productRegistryPath)
         {
             IRegistryKey productRegistryKey = registry.CurrentUser.OpenSubKey(productRegistryPath, true);
             if (productRegistryKey == null)
