@@ -72,16 +72,16 @@ namespace Calrofen.OutlookPlugin.Integration
             hardwareId = hardwareId.Trim(new char[] { '{', '}' }).Replace("-", String.Empty);
 
             string userRegistryKeyPath = ProductRegistryPath;
-            IRegistryKey productRegistryPath = null;
+            IRegistryKey productRegistryKey = null;
             try
             {
-                productRegistryPath = registry.CurrentUser.OpenSubKey(userRegistryKeyPath, true);
-                if (productRegistryPath == null)
+                productRegistryKey = registry.CurrentUser.OpenSubKey(userRegistryKeyPath, true);
+                if (productRegistryKey == null)
                 {
                     Log.Info("Creating missing registry key with Outlook Plugin configuration. Key: '" + userRegistryKeyPath + "'");
-                    productRegistryPath = registry.CurrentUser.CreateSubKey(userRegistryKeyPath);
+                    productRegistryKey = registry.CurrentUser.CreateSubKey(userRegistryKeyPath);
                 }
-                productRegistryPath.SetValue(HardwareIdValueName, hardwareId);
+                productRegistryKey.SetValue(HardwareIdValueName, hardwareId);
             }
             catch (Exception exception)
             {
@@ -89,10 +89,10 @@ namespace Calrofen.OutlookPlugin.Integration
             }
             finally
             {
-                if (productRegistryPath != null)
+                if (productRegistryKey != null)
                 {
-                    productRegistryPath.Close();
-                    productRegistryPath.Dispose();
+                    productRegistryKey.Close();
+                    productRegistryKey.Dispose();
                 }
             }
 
@@ -117,12 +117,12 @@ namespace Calrofen.OutlookPlugin.Integration
                 throw new ArgumentOutOfRangeException("keyValue", keyValue, "Invalid length of registry key value.");
             }
 
-            IRegistryKey productRegistryPath = null;
+            IRegistryKey productRegistryKey = null;
             try
             {
-                productRegistryPath = GetProductRegistryKey(ProductRegistryPath);
+                productRegistryKey = GetProductRegistryKey(ProductRegistryPath);
 
-                using (IRegistryKey registryKey = productRegistryPath.CreateSubKey(ConfigurationKeyName))
+                using (IRegistryKey registryKey = productRegistryKey.CreateSubKey(ConfigurationKeyName))
                 {
                     // The 255 limit is checked against the full path, including the hive name and
                     // the value name.
@@ -138,10 +138,10 @@ namespace Calrofen.OutlookPlugin.Integration
             }
             finally
             {
-                if (productRegistryPath != null)
+                if (productRegistryKey != null)
                 {
-                    productRegistryPath.Close();
-                    productRegistryPath.Dispose();
+                    productRegistryKey.Close();
+                    productRegistryKey.Dispose();
                 }
             }
         }
@@ -153,13 +153,13 @@ namespace Calrofen.OutlookPlugin.Integration
         /// </summary>
         public string GetConfigurationValue(string configurationName)
         {
-            IRegistryKey productRegistryPath = null;
+            IRegistryKey productRegistryKey = null;
             object result = null;
             try
             {
-                productRegistryPath = GetProductRegistryKey(ProductRegistryPath);
+                productRegistryKey = GetProductRegistryKey(ProductRegistryPath);
 
-                using (IRegistryKey registryKey = productRegistryPath.CreateSubKey(ConfigurationKeyName))
+                using (IRegistryKey registryKey = productRegistryKey.CreateSubKey(ConfigurationKeyName))
                 {
                     string userRegistryKeyPath = registryKey.Name + "\\" + configurationName;
                     ValidateRegistryKeyName(userRegistryKeyPath);
@@ -173,10 +173,10 @@ namespace Calrofen.OutlookPlugin.Integration
             }
             finally
             {
-                if (productRegistryPath != null)
+                if (productRegistryKey != null)
                 {
-                    productRegistryPath.Close();
-                    productRegistryPath.Dispose();
+                    productRegistryKey.Close();
+                    productRegistryKey.Dispose();
                 }
             }
 
@@ -189,12 +189,12 @@ namespace Calrofen.OutlookPlugin.Integration
         /// </summary>
         public bool DeleteConfigurationKey(string configurationName)
         {
-            IRegistryKey productRegistryPath = null;
+            IRegistryKey productRegistryKey = null;
             try
             {
-                productRegistryPath = GetProductRegistryKey(ProductRegistryPath);
+                productRegistryKey = GetProductRegistryKey(ProductRegistryPath);
 
-                using (IRegistryKey registryKey = productRegistryPath.CreateSubKey(ConfigurationKeyName))
+                using (IRegistryKey registryKey = productRegistryKey.CreateSubKey(ConfigurationKeyName))
                 {
                     string userRegistryKeyPath = registryKey.Name + "\\" + configurationName;
                     ValidateRegistryKeyName(userRegistryKeyPath);
@@ -212,10 +212,10 @@ namespace Calrofen.OutlookPlugin.Integration
             }
             finally
             {
-                if (productRegistryPath != null)
+                if (productRegistryKey != null)
                 {
-                    productRegistryPath.Close();
-                    productRegistryPath.Dispose();
+                    productRegistryKey.Close();
+                    productRegistryKey.Dispose();
                 }
             }
 
