@@ -142,7 +142,7 @@ namespace Calrofen.OutlookPlugin.Integration
                 {
                     using (var attributeWrapper = new CredentialAttributeWrapper(credential.Attributes))
                     {
-                        var attribute = attributeWrapper.GetCredentialAttributes();
+                        var attribute = attributeWrapper.GetCredentialAttribute();
                         userCredentials.UserId = GetUserIdFromCredentialAttribute(ref attribute);
                     }
                 }

@@ -15,7 +15,7 @@ namespace Calrofen.OutlookPlugin.Integration.Interop
             SetHandle(handle);
         }
 
-        public CREDENTIAL_ATTRIBUTE GetCredentialAttributes()
+        public CREDENTIAL_ATTRIBUTE GetCredentialAttribute()
         {
             if (IsInvalid)
             {
