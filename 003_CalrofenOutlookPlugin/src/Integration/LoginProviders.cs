@@ -41,7 +41,7 @@ namespace Calrofen.OutlookPlugin.Integration
             return cachedSessionInfo;
         }
 
-        public bool InteractiveLoginAsync()
+        public bool InteractiveLogin()
         {
             return false;
         }
