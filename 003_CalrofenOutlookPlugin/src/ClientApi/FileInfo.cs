@@ -79,7 +79,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
         public string ThumbnailUrl { get; set; }
 
         [JsonProperty("publicDownloadableAsPdf")]
-        public bool DownlodableAsPdf { get; set; }
+        public bool DownloadableAsPdf { get; set; }
 
         [JsonProperty("canUpload")]
         public bool CanUpload { get; set; }

@@ -238,7 +238,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 fi.CanUpload = newFileInfoData.CanUpload;
                 fi.ChangedByUserId = newFileInfoData.ChangedByUserId;
                 fi.ChangedByUserName = newFileInfoData.ChangedByUserName;
-                fi.DownlodableAsPdf = newFileInfoData.DownlodableAsPdf;
+                fi.DownloadableAsPdf = newFileInfoData.DownloadableAsPdf;
                 fi.FileCount = newFileInfoData.FileCount;
                 fi.FileLink = newFileInfoData.FileLink;
                 fi.FileSize = newFileInfoData.FileSize;
