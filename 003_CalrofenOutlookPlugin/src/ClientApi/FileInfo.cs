@@ -106,7 +106,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
                        FileId = 0,
 
                        IsFolder = true,
-                       ParentFolderId = 0,
+                       ParentFolderId = NoParentFolderIdValue,
                        Name = localizedName,
                        IsLoadingState = true
                    };
@@ -118,7 +118,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
         /// </summary>
         public bool IsDummyFileInfo()
         {
-            return this.FileId == 0 && this.IsFolder && this.ParentFolderId == 0;
+            return this.FileId == 0 && this.IsFolder && this.ParentFolderId == NoParentFolderIdValue;
         }
     }
 }
