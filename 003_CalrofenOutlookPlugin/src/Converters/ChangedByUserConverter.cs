@@ -27,7 +27,7 @@ namespace Calrofen.OutlookPlugin.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var fileInfo = value as Calrofen.OutlookPlugin.ClientApi.FileInfo;
+            var fileInfo = value as FileInfo;
             // Values that are not a FileInfo give null, so the binding shows nothing.
             if (fileInfo == null)
             {
