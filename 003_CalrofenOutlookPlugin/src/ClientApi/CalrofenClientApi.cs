@@ -193,9 +193,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
 
             parmData["man"] = "1";
 
-            var loginResult = await this.ExecuteClientApiCommandAsync<LoginResult>("user:login", parmData, cancellationToken).ConfigureAwait(false);            
-
-            return loginResult;
+            return await this.ExecuteClientApiCommandAsync<LoginResult>("user:login", parmData, cancellationToken).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<UserInfo>> UserListAsync()
@@ -257,18 +255,14 @@ namespace Calrofen.OutlookPlugin.ClientApi
                 {"man", "1"}
             };
 
-            var loginResult = await this.ExecuteClientApiCommandAsync<LoginResult>("device:login", parmData, token).ConfigureAwait(false);
-
-            return loginResult;
+            return await this.ExecuteClientApiCommandAsync<LoginResult>("device:login", parmData, token).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<FileInfo>> ProjectListAsync(CancellationToken token)
         {
             var parmData = new Dictionary<string, string>();
             parmData.Add("metadata", "INDLPTE");
-            var result = await this.ExecuteClientApiCommandAsync<IEnumerable<FileInfo>>("project:list", parmData, token);
-            
-            return result;
+            return await this.ExecuteClientApiCommandAsync<IEnumerable<FileInfo>>("project:list", parmData, token);
         }
 
         public async Task<IEnumerable<FileInfo>> FileListAsync(long fileInfoId)
@@ -287,15 +281,13 @@ namespace Calrofen.OutlookPlugin.ClientApi
 
             var formUrlEncodedContent = new FormUrlEncodedContent(parmData);
             var commandTimeout = TimeSpan.FromMinutes(10);
-            var result = await this.ExecuteClientApiCommandAsync<IEnumerable<FileInfo>>(
+            return await this.ExecuteClientApiCommandAsync<IEnumerable<FileInfo>>(
                              "file:list",
                              formUrlEncodedContent,
                              parmData,
                              this.HttpMessageHandler,
                              commandTimeout,
                              token);
-
-            return result;
         }
 
         public async Task<FileInfo> FileInfoAsync(long fileInfoId, CancellationToken token)
@@ -305,27 +297,23 @@ namespace Calrofen.OutlookPlugin.ClientApi
             parmData.Add("metadata", "INDLPTHWJscjzp");
             var formUrlEncodedContent = new FormUrlEncodedContent(parmData);
             var commandTimeout = TimeSpan.FromMinutes(10);
-            var fileInfo = await this.ExecuteClientApiCommandAsync<FileInfo>(
+            return await this.ExecuteClientApiCommandAsync<FileInfo>(
                                "file:info",
                                formUrlEncodedContent,
                                parmData,
                                this.HttpMessageHandler,
                                commandTimeout,
                                token).ConfigureAwait(false);
-
-            return fileInfo;
         }
 
         public async Task<IEnumerable<PublicLinkInfo>> LinkListAsync(long fileId, CancellationToken token)
         {
             var parmData = new Dictionary<string, string>();
             parmData.Add("fileID", fileId.ToString(CultureInfo.InvariantCulture));
-            var outlookLinkInfo = await this.ExecuteClientApiCommandAsync<IEnumerable<PublicLinkInfo>>(
+            return await this.ExecuteClientApiCommandAsync<IEnumerable<PublicLinkInfo>>(
             "link:list",
             parmData,
             token).ConfigureAwait(false);
-
-            return outlookLinkInfo;
         }
 
         /// <summary>
@@ -347,8 +335,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
             var attachmentDownloadProgressHandler = new ProgressMessageHandler(HttpMessageHandler);
             attachmentDownloadProgressHandler.HttpReceiveProgress += (sender, args) => { progress.Report(args); };
 
-            var fileData =
-                await this.ExecuteClientApiCommandAsync<Stream>(
+            return await this.ExecuteClientApiCommandAsync<Stream>(
                     "file:data",
                     form,
                     parmData,
@@ -356,7 +343,6 @@ namespace Calrofen.OutlookPlugin.ClientApi
                     commandTimeout,
                     token)
                     .ConfigureAwait(false);
-            return fileData;
         }
 
         public async Task<PublicLinkInfo> LinkEnableAsync(PublicLinkParameters publicLinkParameters, CancellationToken token)
@@ -364,11 +350,10 @@ namespace Calrofen.OutlookPlugin.ClientApi
 
             var parmData = publicLinkParameters.ToFormData();
 
-            var publicLinkInfo = await this.ExecuteClientApiCommandAsync<PublicLinkInfo>(
+            return await this.ExecuteClientApiCommandAsync<PublicLinkInfo>(
                 "outlook:linkenable",
                 parmData,
                 token).ConfigureAwait(false);
-            return publicLinkInfo;
         }
 
         public async Task<PublicLinkInfo> LinkModifyAsync(PublicLinkModifyParameters publicLinkParameters, CancellationToken token)
@@ -376,11 +361,10 @@ namespace Calrofen.OutlookPlugin.ClientApi
 
             var parmData = publicLinkParameters.ToFormData();
 
-            var publicLinkInfo = await this.ExecuteClientApiCommandAsync<PublicLinkInfo>(
+            return await this.ExecuteClientApiCommandAsync<PublicLinkInfo>(
                                    "outlook:linkmodify",
                                    parmData,
                                    token).ConfigureAwait(false);
-            return publicLinkInfo;
         }
 
         public async Task<ClientApiResult> LinkDisableAsync(long fileId, CancellationToken token)
@@ -388,12 +372,10 @@ namespace Calrofen.OutlookPlugin.ClientApi
             var parmData = new Dictionary<string, string>();
             parmData.Add("fileID", fileId.ToString(CultureInfo.InvariantCulture));
 
-            var clientApiResult = await this.ExecuteClientApiCommandAsync<ClientApiResult>(
+            return await this.ExecuteClientApiCommandAsync<ClientApiResult>(
                                       "link:disable",
                                       parmData,
                                       token).ConfigureAwait(false);
-
-            return clientApiResult;
         }
 
         public async Task<FileInfo> AddNewFolderAsync(string folderName, long folderId, CancellationToken token)
@@ -404,12 +386,10 @@ namespace Calrofen.OutlookPlugin.ClientApi
             parmData.Add("name", folderName);
             parmData.Add("metadata", "INDLPTHWsc");
 
-            var fileInfo = await this.ExecuteClientApiCommandAsync<FileInfo>(
+            return await this.ExecuteClientApiCommandAsync<FileInfo>(
                                "file:newFolder",
                                parmData,
                                token).ConfigureAwait(false);
-
-            return fileInfo;
         }
 
         public async Task<SupportInfo> GetOutlookSupportInfoAsync(string userId, CancellationToken token)
@@ -568,8 +548,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
             var handler = new ProgressMessageHandler(this.HttpMessageHandler);
             handler.HttpSendProgress += (sender, args) => { progress.Report(args); };
 
-            var uploadFileResult =
-                await this.ExecuteClientApiCommandAsync<UploadFileResult>(
+            return await this.ExecuteClientApiCommandAsync<UploadFileResult>(
                     "file:upload",
                     form,
                     parmData,
@@ -577,8 +556,6 @@ namespace Calrofen.OutlookPlugin.ClientApi
                     commandTimeout,
                     token)
                     .ConfigureAwait(false);
-
-            return uploadFileResult;
         }
 
         public async Task<UploadFileResult> UploadAttachmentAsync(
@@ -608,8 +585,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
             var handler = new ProgressMessageHandler(this.HttpMessageHandler);
             handler.HttpSendProgress += (sender, args) => { progress.Report(args); };
 
-            var uploadFileResult =
-                await this.ExecuteClientApiCommandAsync<UploadFileResult>(
+            return await this.ExecuteClientApiCommandAsync<UploadFileResult>(
                     "outlook:addattachment",
                     form,
                     parmData,
@@ -617,8 +593,6 @@ namespace Calrofen.OutlookPlugin.ClientApi
                     commandTimeout,
                     token)
                     .ConfigureAwait(false);
-
-            return uploadFileResult;
         }
 
         /// <summary>
