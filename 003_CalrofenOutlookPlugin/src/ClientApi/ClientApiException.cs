@@ -11,7 +11,7 @@ namespace Calrofen.OutlookPlugin.ClientApi
     public class ClientApiException : Exception
     {
         public ClientApiException() :
-            this((string)null)
+            this(null)
         {
         }
 
