@@ -115,8 +115,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
 
             if (message.IsErrorNotification())
             {
-                var errorMessage = ClientApiErrorCode.GetUserFriendlyMessage(message.ErrorCode, LocalizedStrings);
-                ErrorMessage = errorMessage;
+                ErrorMessage = ClientApiErrorCode.GetUserFriendlyMessage(message.ErrorCode, LocalizedStrings);
             }
             else if (!message.IsValidNotification())
             {
@@ -176,8 +175,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             var loginMessage = ClientApiErrorCode.GetUserFriendlyLoginMessage(errorCode, LocalizedStrings);
             if (!string.IsNullOrWhiteSpace(loginMessage))
             {
-                var exception = new ClientApiException(loginMessage, null, errorCode, null, null);
-                throw exception;
+                throw new ClientApiException(loginMessage, null, errorCode, null, null);
             }
         }
 
