@@ -21,11 +21,11 @@ namespace Calrofen.OutlookPlugin.ViewModels
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 
-        private readonly CancellationTokenSource cancellationToken;
+        private readonly CancellationTokenSource cancellationTokenSource;
 
         public CancellationTokenSource CancellationTokenSource
         {
-            get { return cancellationToken; }
+            get { return cancellationTokenSource; }
         }
 
         public string FileFullPath { get; set; }
@@ -93,7 +93,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
 
         public UploadFileProgressViewModel(IViewModelComposite composite) : base(composite)
         {
-            cancellationToken = new CancellationTokenSource();
+            cancellationTokenSource = new CancellationTokenSource();
         }
 
         public void InitializeModel(string fullFilename, FileInfo destinationFolder, UploadConflictOption uploadConflict)
