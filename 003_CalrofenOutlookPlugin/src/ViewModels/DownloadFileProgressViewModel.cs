@@ -22,7 +22,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
     {
         private static readonly Logger Log = LogManager.GetCurrentClassLogger();
 
-        private readonly CancellationTokenSource cancellationToken;
+        private readonly CancellationTokenSource cancellationTokenSource;
         private readonly IEventAggregator events;
         private string downloadFileName;
         private double downloadProgressValue;
@@ -31,10 +31,10 @@ namespace Calrofen.OutlookPlugin.ViewModels
         public DownloadFileProgressViewModel(IViewModelComposite composite, IEventAggregator eventAggregator) : base(composite)
         {
             events = eventAggregator;
-            cancellationToken = new CancellationTokenSource();
+            cancellationTokenSource = new CancellationTokenSource();
         }
 
-        public CancellationTokenSource CancellationTokenSource => cancellationToken;
+        public CancellationTokenSource CancellationTokenSource => cancellationTokenSource;
         public FileInfo DownloadFileInfo { get; set; }
         public Stream FileContent { get; set; }
 
