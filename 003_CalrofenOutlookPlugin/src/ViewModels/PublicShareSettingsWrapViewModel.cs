@@ -64,7 +64,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
 
             // Download is enabled only for options that include download; a PDF document switches
             // it from the original file to PDF.
-            Calrofen.OutlookPlugin.ClientApi.PublicLinkDownloadMode enablePublicDownloadMode = PublicLinkDownloadMode.None;
+            PublicLinkDownloadMode enablePublicDownloadMode = PublicLinkDownloadMode.None;
             if (IsDownload)
             {
                 enablePublicDownloadMode = PublicLinkDownloadMode.Original;
@@ -75,7 +75,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
 
             long? enableDurationTime = null;
             if (PublicShareOptionModel.IsAutoExpireDateAllowed)
-                enableDurationTime = (long)PublicShareOptionModel.GetDurationTimeFromSelectedValue();
+                enableDurationTime = PublicShareOptionModel.GetDurationTimeFromSelectedValue();
 
             int? enableAccessCount = null;
             if (PublicShareOptionModel.IsAutoExpireAccessCountAllowed && PublicShareOptionModel.AccessCountIsValid())
@@ -90,7 +90,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 if (maxBytes != null) enableFileUploadLimit = FileSize.ToBytes((double)maxBytes);
             }
 
-            var parameters = new PublicLinkParameters
+            return new PublicLinkParameters
             {
                 FileId = fileId,
                 Password = password,
@@ -102,8 +102,6 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 ShareOption = PublicShareOptionModel.ShareOption,
                 IsEmailValidationEnabled = PublicShareOptionModel.IsEmailValidationEnabled
             };
-
-            return parameters;
         }
 
         /// <summary>
