@@ -116,15 +116,15 @@ namespace Calrofen.OutlookPlugin.ViewModels
                 ShareOption = PublicShareOptionModel.ShareOption
             };
 
-            PublicLinkDownloadMode disablePublicDownloadModel = PublicLinkDownloadMode.None;
+            PublicLinkDownloadMode disablePublicDownloadMode = PublicLinkDownloadMode.None;
             if (IsDownload)
             {
-                disablePublicDownloadModel = PublicLinkDownloadMode.Original;
+                disablePublicDownloadMode = PublicLinkDownloadMode.Original;
                 if (PublicShareOptionModel.IsPdfDocument)
-                    disablePublicDownloadModel = PublicLinkDownloadMode.PortableDocumentFormat;
+                    disablePublicDownloadMode = PublicLinkDownloadMode.PortableDocumentFormat;
             }
 
-            parameters.SetDownloadMode = PublicLinkParameters.DownloadModeToString(disablePublicDownloadModel);
+            parameters.SetDownloadMode = PublicLinkParameters.DownloadModeToString(disablePublicDownloadMode);
 
             // The upload flag is changed only while its controls are visible; otherwise the link
             // keeps its current setting.
