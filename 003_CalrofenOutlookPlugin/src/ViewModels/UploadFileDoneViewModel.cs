@@ -117,13 +117,13 @@ namespace Calrofen.OutlookPlugin.ViewModels
             vm.FileInfo = fileInfo;
 
             // The Office web shares dialog gets a fixed 1020 by 550 window that cannot be resized.
-            var settingsOfticeWebshares = WpfHelpers.GetDefaultWindowSettings(BrandingImages);
-            settingsOfticeWebshares.MinWidth = 1020;
-            settingsOfticeWebshares.MinHeight = 550;
-            settingsOfticeWebshares.Width = 1020;
-            settingsOfticeWebshares.Height = 550;
-            settingsOfticeWebshares.ResizeMode = ResizeMode.NoResize;
-            settingsOfticeWebshares.SizeToContent = SizeToContent.Manual;
+            var settingsOfficeWebshares = WpfHelpers.GetDefaultWindowSettings(BrandingImages);
+            settingsOfficeWebshares.MinWidth = 1020;
+            settingsOfficeWebshares.MinHeight = 550;
+            settingsOfficeWebshares.Width = 1020;
+            settingsOfficeWebshares.Height = 550;
+            settingsOfficeWebshares.ResizeMode = ResizeMode.NoResize;
+            settingsOfficeWebshares.SizeToContent = SizeToContent.Manual;
 
             WindowsSettings settings = WpfHelpers.GetDefaultWindowSettings(BrandingImages);
             // The other dialog keeps the default size plus 100 in height, e.g. a default height of
@@ -137,7 +137,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             vm.FileName = fileInfo.Name;
 
             // .Result blocks the calling thread until the dialog closes.
-            var dialogResult = sd.IsOfficeWebshares ? WindowManager.ShowDialogAsync(vm, null, settingsOfticeWebshares.ToDictionary()).Result : WindowManager.ShowDialogAsync(ws, null, settings.ToDictionary()).Result;
+            var dialogResult = sd.IsOfficeWebshares ? WindowManager.ShowDialogAsync(vm, null, settingsOfficeWebshares.ToDictionary()).Result : WindowManager.ShowDialogAsync(ws, null, settings.ToDictionary()).Result;
 
             if (dialogResult == true)
             {
