@@ -37,7 +37,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
         /// 0, show the user name.
         /// </summary>
         public string FileInfoChangedByUserName =>
-            SelectedFileInfo == null || (SelectedFileInfo.IsFolder && SelectedFileInfo.ParentFolderId != 0)
+            SelectedFileInfo == null || (SelectedFileInfo.IsFolder && SelectedFileInfo.ParentFolderId != FileInfo.NoParentFolderIdValue)
                 ? EmptyFieldValue
                 : SelectedFileInfo.ChangedByUserName;
 
@@ -57,7 +57,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             {
                 // The same test as FileInfoChangedByUserName: folders with ParentFolderId 0 are
                 // labelled as created, everything else as modified.
-                if (SelectedFileInfo != null && SelectedFileInfo.ParentFolderId == 0 && SelectedFileInfo.IsFolder)
+                if (SelectedFileInfo != null && SelectedFileInfo.ParentFolderId == FileInfo.NoParentFolderIdValue && SelectedFileInfo.IsFolder)
                 {
                     return LocalizedStrings.FileInformationView_Created_Text;
                 }

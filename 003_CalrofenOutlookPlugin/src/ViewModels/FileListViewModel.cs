@@ -224,7 +224,7 @@ namespace Calrofen.OutlookPlugin.ViewModels
             // 0.
             return new FileInfo
             {
-                ParentFolderId = 0,
+                ParentFolderId = FileInfo.NoParentFolderIdValue,
                 Name = LocalizedStrings.FileListView_BreadCrumb_DefaultProjectFolder_Content,
                 IsFolder = true
             };
